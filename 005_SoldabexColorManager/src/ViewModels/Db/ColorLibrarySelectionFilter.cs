@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using Soldabex.Color;
+using Soldabex.ColorDb;
+using Soldabex.Density;
+using Soldabex.InstrumentCore.Densitometer;
+
+namespace Soldabex.ColorManager.ViewModels.Db {
+    /// <summary>
+    /// Builds the predicate that picks library samples by measuring condition, illuminant, observer
+    /// and density settings.
+    /// </summary>
+    internal class ColorLibrarySelectionFilter {
+        public ColorSelectionTypeFlags ColorTypes { get; set; }
+        public MeasurementCondition? MeasurementCondition { get; set; }
+        public StandardIlluminant? Illuminant { get; set; }
+        public StandardObserver? Observer { get; set; }
+        public DensityStatus? DensityStatus { get; set; }
+        public DensityColor? DensityColor { get; set; }
+        public int? SpotWavelength { get; set; }
+
+        private Func<ColorValue, bool> GetColorFilter() {
+            var s = Illuminant.ToString();
+            // Any observer other than two degrees, including none, is matched as 10.
+            byte obs = Observer == StandardObserver.TwoDegree ? (byte) 2 : (byte) 10;
+            if (MeasurementCondition != null) {
+                var mc = MeasurementCondition.ToString();
+                // Spectral values always pass the illuminant and observer test, since colorimetric
+                // values can be derived from them under any illuminant.
+                return x => (x.MeasurementSpecification.MeasurementCondition == mc) &&
+                            (x.ColorValueType == "SPECTRA" || x.Illuminant == s && x.Observer == obs);
+            }
+            return x => x.ColorValueType == "SPECTRA" || x.Illuminant == s && x.Observer == obs;
+        }
+
+        private Func<ColorValue, bool> GetDensityFilter() {
+            // The density filter is a substring match on the stored value text. For example, a
+            // spot color at 550 gives "Spot 550".
+            var condition = $"{DensityColor}";
+            if (DensityColor == Density.DensityColor.Spot) {
+                if (SpotWavelength != null) {
+                    condition += $" {SpotWavelength}";
+                }
+            }
+            else if (DensityStatus != null) {
+                // When a status is set and the color is not a spot color, the condition becomes
+                // only the status, with a leading space; the color is dropped.
+                condition = $" {DensityStatus}";
+            }
+
+            if (MeasurementCondition != null) {
+                var mc = MeasurementCondition.ToString();
+                return x => (x.MeasurementSpecification.MeasurementCondition == mc) &&
+                            (x.ColorValueType == "SPECTRA" ||
+                             x.ColorValueType == "DENSITY" && x.Value.Contains(condition));
+            }
+
+            return x =>
+                x.ColorValueType == "SPECTRA" ||
+                x.ColorValueType == "DENSITY" && x.Value.Contains(condition);
+        }
+
+        public Func<ColorSample, bool> GetColorSampleFilter() {
+            if (ColorTypes == ColorSelectionTypeFlags.Color) {
+                return sample => sample.ColorValues.Any(GetColorFilter());
+            }
+
+            if (ColorTypes == ColorSelectionTypeFlags.Density) {
+                return sample => sample.ColorValues.Any(GetDensityFilter());
+            }
+
+            // Any other flag combination requires a sample to pass both the color filter and the
+            // density filter.
+            return sample => sample.ColorValues.Any(GetColorFilter()) &&
+                             sample.ColorValues.Any(GetDensityFilter());
+        }
+
+
+        public static ColorLibrarySelectionFilter CreateDensityFilter(MeasurementCondition mc,
+            DensityColor? densityColor, DensityStatus? densityStatus, int? spotWavelength) {
+            return new ColorLibrarySelectionFilter {
+                MeasurementCondition = mc,
+                ColorTypes = ColorSelectionTypeFlags.Density,
+                DensityColor = densityColor,
+                DensityStatus = densityStatus,
+                SpotWavelength = spotWavelength
+            };
+        }
+
+        public static ColorLibrarySelectionFilter CreateColorFilter(MeasurementCondition mc,
+            StandardIlluminant? illuminant,
+            StandardObserver? observer) {
+            return new ColorLibrarySelectionFilter {
+                MeasurementCondition = mc,
+                ColorTypes = ColorSelectionTypeFlags.Color,
+                Illuminant = illuminant,
+                Observer = observer
+            };
+        }
+    }
+}

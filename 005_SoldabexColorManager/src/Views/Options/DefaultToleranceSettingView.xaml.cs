@@ -1,0 +1,14 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Soldabex.ColorManager.Views.Options
+{
+    /// <summary>
+    /// DefaultToleranceSettingView.xaml 的交互逻辑
+    /// </summary>
+    public partial class DefaultToleranceSettingView : UserControl
+    {
+        
+    }
+}
