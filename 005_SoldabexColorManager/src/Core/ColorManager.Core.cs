@@ -45,7 +45,7 @@ namespace Soldabex.ColorManager.Core
 
         public string DisplayName { get; }
 
-        public string Icon { get; }
+        public string Icon { get; set; }
     }
 
     [DataContract]

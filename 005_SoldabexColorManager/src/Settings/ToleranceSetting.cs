@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Soldabex.ColorDb;
 using Soldabex.ColorManager.Core;
 using Soldabex.DataCore;
 using Soldabex.DataCore.Data;
@@ -27,7 +28,7 @@ namespace Soldabex.ColorManager.Settings
         public Dictionary<string, ToleranceItem> Tolerance { get; set; }
 
         [DataMember]
-        public ColorimetricToleranceType ToleranceType { get; set; }
+        public ToleranceType ToleranceType { get; set; }
 
         /// <summary>
         /// Returns null when no tolerance is active or the property has no entry, so callers must
@@ -45,9 +46,9 @@ namespace Soldabex.ColorManager.Settings
         /// Copies the items into a new dictionary, so later changes to the caller's dictionary do
         /// not reach this setting. With None the tolerance is cleared instead.
         /// </summary>
-        public void SetTolerance(ColorimetricToleranceType toleranceType, IDictionary<string,ToleranceItem> items)
+        public void SetTolerance(ToleranceType toleranceType, IDictionary<string,ToleranceItem> items)
         {
-            if (toleranceType != ColorimetricToleranceType.None)
+            if (toleranceType != ToleranceType.None)
             {
                 Tolerance = new Dictionary<string, ToleranceItem>(items);
             }

@@ -1,3 +1,4 @@
+using Caliburn.Micro;
 using MahApps.Metro.Controls;
 using Soldabex.ColorManager.Core;
 using Soldabex.LanguageTrans;

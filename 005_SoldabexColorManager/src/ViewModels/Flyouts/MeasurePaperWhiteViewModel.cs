@@ -1,3 +1,4 @@
+using Caliburn.Micro;
 using System;
 using MahApps.Metro.Controls;
 using System.Windows.Media;

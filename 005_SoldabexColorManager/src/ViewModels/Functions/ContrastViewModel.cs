@@ -1,4 +1,3 @@
-using ColorDb;
 using System;
 using System.Windows;
 using Caliburn.Micro;
@@ -11,7 +10,6 @@ using Soldabex.Color;
 using Soldabex.Density;
 using Formula = Soldabex.Density.Formula;
 using Soldabex.DataCore;
-using Soldabex.Devices;
 using Soldabex.LanguageTrans;
 using static Soldabex.LanguageTrans.S;
 
@@ -174,7 +172,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 return;
             }
 
-            var res = await Shell.DoMeasurement();
+            var res = await Shell.DoMeasurement(Shell);
             if (res == null)
                 return;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Caliburn.Micro;
-using Soldabex.ColorManager.Configurations;
 using Soldabex.ColorManager.Core;
 using Soldabex.ColorManager.Models;
 using Soldabex.ColorManager.Settings;
@@ -8,7 +7,6 @@ using Soldabex.ColorManager.Utility;
 using Soldabex.ColorManager.ViewModels.Flyouts;
 using Soldabex.Density;
 using Soldabex.DataCore;
-using Soldabex.Devices;
 using Soldabex.LanguageTrans;
 using static Soldabex.LanguageTrans.S;
 using System.Linq;
@@ -132,7 +130,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 return;
             }
 
-            var res = await Shell.DoMeasurement();
+            var res = await Shell.DoMeasurement(Shell);
             if (res == null)
                 return;
 

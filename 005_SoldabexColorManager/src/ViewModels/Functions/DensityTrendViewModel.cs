@@ -12,7 +12,6 @@ using Soldabex.Communication;
 using Soldabex.Density;
 using Soldabex.DataCore;
 using Soldabex.DataCore.Data;
-using Soldabex.Devices;
 using Soldabex.LanguageTrans;
 using static Soldabex.LanguageTrans.S;
 
@@ -126,7 +125,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 return;
             }
 
-            var res = await Shell.DoMeasurement();
+            var res = await Shell.DoMeasurement(Shell);
             if (res == null)
                 return;
 

@@ -16,7 +16,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
     /// Shows hue error, grayness and a colour direction worked out from the C, M and Y densities of
     /// the current sample.
     /// </summary>
-    [BriefView(typeof(HueErrorGraynessViewModel), IconKind = "PackIconFontAwesome,AdjustSolid")]
+    [BriefView(typeof(HueErrorGraynessViewModel), Icon = "PackIconFontAwesome,AdjustSolid")]
     class HueErrorGraynessViewModel : WhiteBaseCustomizableFunctionViewModel<Settings.HueErrorGraynessSetting>,
                                       IHandleMeasurement,
                                       IHandle<PaperWhiteBaseChangedMessage>,

@@ -24,7 +24,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
     /// Plots tone values measured against target steps. The solid is measured first, at the top
     /// step, and each tint step is compared to it.
     /// </summary>
-    [BriefView(typeof(PrintCharacteristicsViewModel), IconKind = "PackIconMaterial,ChartAreaSpline")]
+    [BriefView(typeof(PrintCharacteristicsViewModel), Icon = "PackIconMaterial,ChartAreaSpline")]
     class PrintCharacteristicsViewModel : FunctionViewModel<PrintCharacteristicsSetting>,
                                           IHandleMeasurement,
                                           IHandle<PaperWhiteBaseChangedMessage>,

@@ -14,7 +14,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
     /// A three-step guided reading: paper first, then the solid, then a tint, after which the
     /// Yule–Nielsen tone value is computed.
     /// </summary>
-    [BriefView(typeof(PrintPlatViewModel), IconKind = "PackIconFontAwesome,PrintSolid")]
+    [BriefView(typeof(PrintPlatViewModel), Icon = "PackIconFontAwesome,PrintSolid")]
     internal sealed class PrintPlatViewModel : FunctionViewModel<PrintPlatSetting>, IHandle<MeasurementResultMessage>
     {
         private int _currentStep;

@@ -8,7 +8,7 @@ using static Soldabex.LanguageTrans.S;
 
 namespace Soldabex.ColorManager.ViewModels.Options
 {
-    [BriefView(typeof(DensityWhiteBaseSettingViewModel), nameof(DensityWhiteBaseSetting))]
+    [BriefView(typeof(DensityWhiteBaseSettingViewModel), "DensityWhiteBaseSetting")]
     class DensityWhiteBaseSettingViewModel : OptionBaseViewModel
     {
         public override string DisplayName => _("DensityWhiteBaseSetting");

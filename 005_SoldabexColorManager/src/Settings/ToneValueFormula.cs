@@ -1,0 +1,9 @@
+namespace Soldabex.ColorManager.Settings
+{
+    public enum ToneValueFormula
+    {
+        MurrayDavies,
+        YuleNielsen,
+        Sctv
+    }
+}
