@@ -87,8 +87,8 @@ namespace Soldabex.ColorManager.ViewModels.Db
             get
             {
                 // 差異公式。
-                var type = (ColorimetricToleranceType)Enum.Parse(typeof(ColorimetricToleranceType), Model.ToleranceModel.Name);
-                // The ToleranceModel name must equal a ColorimetricToleranceType member name, or
+                var type = (ToleranceType)Enum.Parse(typeof(ToleranceType), Model.ToleranceModel.Name);
+                // The ToleranceModel name must equal a ToleranceType member name, or
                 // Enum.Parse above throws before this point.
                 Tolerance tolerance;
 
@@ -96,7 +96,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                 switch (type)
                 {
                     // A CIEDE1976 tolerance keeps only an upper ΔE; its lower bound is not read.
-                    case ColorimetricToleranceType.CIEDE1976:
+                    case ToleranceType.CIEDE1976:
                         tolerance = new ToleranceCIEDE1976
                         {
                             DeltaE = Model.ToleranceModel.GetItem("ColorDiffFormula_DE1976").Upper
@@ -104,7 +104,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                         break;
                     // The CIEDE1994 weighting factors KL, KC and KH are read by factor key, next
                     // to the upper ΔE.
-                    case ColorimetricToleranceType.CIEDE1994:
+                    case ToleranceType.CIEDE1994:
                         tolerance = new ToleranceCIEDE1994
                         {
                             DeltaE = Model.ToleranceModel.GetItem("ColorDiffFormula_DE1994").Upper,
@@ -115,7 +115,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                         break;
                     // CIEDE2000 uses the same three weighting factors as CIEDE1994, under its own
                     // keys.
-                    case ColorimetricToleranceType.CIEDE2000:
+                    case ToleranceType.CIEDE2000:
                         tolerance = new ToleranceCIEDE2000
                         {
                             DeltaE = Model.ToleranceModel.GetItem("ColorDiffFormula_DE2000").Upper,
@@ -125,7 +125,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                         };
                         break;
                     // CMC takes only the KL and KC factors; it has no KH.
-                    case ColorimetricToleranceType.CMCDE:
+                    case ToleranceType.CMCDE:
                         tolerance = new ToleranceCMCDE
                         {
                             DeltaE = Model.ToleranceModel.GetItem("ColorDiffFormula_CMCDE").Upper,
@@ -135,7 +135,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                         break;
                     // ΔLab keeps a signed lower and upper bound for each axis, instead of a single
                     // ΔE.
-                    case ColorimetricToleranceType.DeltaLab:
+                    case ToleranceType.DeltaLab:
                         tolerance = new ToleranceDeltaLab
                         {
                             LowerDeltaL = Model.ToleranceModel.GetItem("ColorDiff_CIELAB_L").Lower,
@@ -147,7 +147,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                         };
                         break;
                     // ΔLCh reuses the CIELAB L item for lightness and adds its own C and H items.
-                    case ColorimetricToleranceType.DeltaLCH:
+                    case ToleranceType.DeltaLCH:
                         tolerance = new ToleranceDeltaLCH
                         {
                             LowerDeltaL = Model.ToleranceModel.GetItem("ColorDiff_CIELAB_L").Lower,
@@ -160,7 +160,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                         break;
                     // Density bounds cover C, M, Y, K and spot. The status is stored as the enum
                     // name, or null when none is chosen.
-                    case ColorimetricToleranceType.Density:
+                    case ToleranceType.Density:
                         tolerance = new ToleranceDensity
                         {
                             LowerC = Model.ToleranceModel.GetItem("DensityDiff_C").Lower,
@@ -177,7 +177,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                             IsAbsolute = Model.IsAbsolute
                         };
                         break;
-                    // Any type without a branch here throws. A new ColorimetricToleranceType
+                    // Any type without a branch here throws. A new ToleranceType
                     // member needs a case both here and in the setter.
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -266,14 +266,14 @@ namespace Soldabex.ColorManager.ViewModels.Db
                     var tolerance = (ToleranceCIEDE1976)value;
                     // First throws if ToleranceModels has no model with this name.
                     Model.ToleranceModel = 
-                        Model.ToleranceModels.First(x => x.Name == ColorimetricToleranceType.CIEDE1976.ToString());
+                        Model.ToleranceModels.First(x => x.Name == ToleranceType.CIEDE1976.ToString());
                     Model.ToleranceModel.GetItem("ColorDiffFormula_DE1976").Upper = tolerance.DeltaE;
                 }
                 else if (value is ToleranceCIEDE1994)
                 {
                     var tolerance = (ToleranceCIEDE1994)value;
                     Model.ToleranceModel =
-                        Model.ToleranceModels.First(x => x.Name == ColorimetricToleranceType.CIEDE1994.ToString());
+                        Model.ToleranceModels.First(x => x.Name == ToleranceType.CIEDE1994.ToString());
                     Model.ToleranceModel.GetItem("ColorDiffFormula_DE1994").Upper = tolerance.DeltaE;
                     // The factors are written through GetFactorModel keys, which differ from the
                     // keys GetFactor reads in the getter.
@@ -285,7 +285,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                 {
                     var tolerance = (ToleranceCIEDE2000)value;
                     Model.ToleranceModel =
-                        Model.ToleranceModels.First(x => x.Name == ColorimetricToleranceType.CIEDE2000.ToString());
+                        Model.ToleranceModels.First(x => x.Name == ToleranceType.CIEDE2000.ToString());
                     Model.ToleranceModel.GetItem("ColorDiffFormula_DE2000").Upper = tolerance.DeltaE;
                     Model.ToleranceModel.GetFactorModel("CIEDE00FactorL").Value = tolerance.KL;
                     Model.ToleranceModel.GetFactorModel("CIEDE00FactorC").Value = tolerance.KC;
@@ -295,7 +295,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                 {
                     var tolerance = (ToleranceCMCDE)value;
                     Model.ToleranceModel =
-                        Model.ToleranceModels.First(x => x.Name == ColorimetricToleranceType.CMCDE.ToString());
+                        Model.ToleranceModels.First(x => x.Name == ToleranceType.CMCDE.ToString());
                     Model.ToleranceModel.GetItem("ColorDiffFormula_CMCDE").Upper = tolerance.DeltaE;
                     // CMC sets only the L and C factors, matching the getter.
                     Model.ToleranceModel.GetFactorModel("CMCDEFactorL").Value = tolerance.KL;
@@ -305,7 +305,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                 {
                     var tolerance = (ToleranceDeltaLab)value;
                     Model.ToleranceModel =
-                        Model.ToleranceModels.First(x => x.Name == ColorimetricToleranceType.DeltaLab.ToString());
+                        Model.ToleranceModels.First(x => x.Name == ToleranceType.DeltaLab.ToString());
                     // The L item key is the same one the ΔLCh branch uses, so the two formulas
                     // share that item name.
                     Model.ToleranceModel.GetItem("ColorDiff_CIELAB_L").Lower = tolerance.LowerDeltaL;
@@ -319,7 +319,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                 {
                     var tolerance = (ToleranceDeltaLCH)value;
                     Model.ToleranceModel =
-                        Model.ToleranceModels.First(x => x.Name == ColorimetricToleranceType.DeltaLCH.ToString());
+                        Model.ToleranceModels.First(x => x.Name == ToleranceType.DeltaLCH.ToString());
                     Model.ToleranceModel.GetItem("ColorDiff_CIELAB_L").Lower = tolerance.LowerDeltaL;
                     Model.ToleranceModel.GetItem("ColorDiff_CIELAB_L").Upper = tolerance.UpperDeltaL;
                     Model.ToleranceModel.GetItem("ColorDiff_CIELCH_C").Lower = tolerance.LowerDeltaC;
@@ -331,7 +331,7 @@ namespace Soldabex.ColorManager.ViewModels.Db
                 {
                     var tolerance = (ToleranceDensity)value;
                     Model.ToleranceModel =
-                        Model.ToleranceModels.First(x => x.Name == ColorimetricToleranceType.Density.ToString());
+                        Model.ToleranceModels.First(x => x.Name == ToleranceType.Density.ToString());
                     // The density status and the absolute flag were already restored above; this
                     // branch fills only the bounds.
                     Model.ToleranceModel.GetItem("DensityDiff_C").Lower = tolerance.LowerC;

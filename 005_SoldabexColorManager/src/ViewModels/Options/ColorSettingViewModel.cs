@@ -3,6 +3,7 @@ namespace Soldabex.ColorManager.ViewModels.Options
     using System;
     using System.Linq;
     using Color;
+    using ColorDb;
     using Core;
     using DataCore;
     using DataCore.Data;
@@ -217,9 +218,9 @@ namespace Soldabex.ColorManager.ViewModels.Options
             {
                 var toleranceSetting = SystemConfig.GetFunctionSetting<ToleranceSetting>();
                 var model = this.ToleranceSettingViewModel.ToleranceModel;
-                // Model names must parse as ColorimetricToleranceType names, or Enum.Parse throws.
+                // Model names must parse as ToleranceType names, or Enum.Parse throws.
                 toleranceSetting.SetTolerance(
-                    (ColorimetricToleranceType)Enum.Parse(typeof(ColorimetricToleranceType), model.Name),
+                    (ToleranceType)Enum.Parse(typeof(ToleranceType), model.Name),
                     model.ToleranceItems?.ToDictionary(x => x.Name, x => new ToleranceItem(x.Lower, x.Upper)));
             }
         }

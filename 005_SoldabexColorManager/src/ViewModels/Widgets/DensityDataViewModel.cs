@@ -54,7 +54,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                     // this setter, so the two setters cannot recurse.
                     SpectralData = null;
 
-                    DensityWhiteBase = value.IsAbsolute ? DensityWhiteBase.Absolute : DensityWhiteBase.Relative;
+                    DensityWhiteBase = value.IsAbsolute ? DensityWhiteBase.Absolute : DensityWhiteBase.MinusPaper;
 
                     // A spot reading has a single value at one wavelength, so no per-channel items
                     // are shown.

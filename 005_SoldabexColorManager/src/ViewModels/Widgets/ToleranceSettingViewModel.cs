@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Caliburn.Micro;
+using Soldabex.ColorDb;
 using Soldabex.ColorManager.Models;
 using Soldabex.ColorManager.Settings;
 using Soldabex.DataCore.Data;
@@ -142,7 +143,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 {
                     // Names come from the enum's ToString, so renaming an enum member changes the
                     // key used to match a model.
-                    Name = ColorimetricToleranceType.CIEDE1976.ToString(),
+                    Name = ToleranceType.CIEDE1976.ToString(),
                     ToleranceItems = new[]
                     {
                         new ToleranceItemModel(SamplePropertyCategoryType.Sample.ToString(), "ColorDiffFormula_DE1976", null, 1d)
@@ -150,7 +151,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 },
                 new ToleranceModel
                 {
-                    Name = ColorimetricToleranceType.CIEDE1994.ToString(),
+                    Name = ToleranceType.CIEDE1994.ToString(),
                     ToleranceItems = new[]
                     {
                         new ToleranceItemModel(SamplePropertyCategoryType.Sample.ToString(), "ColorDiffFormula_DE1994", null, 1d)
@@ -164,7 +165,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 },
                 new ToleranceModel
                 {
-                    Name = ColorimetricToleranceType.CIEDE2000.ToString(),
+                    Name = ToleranceType.CIEDE2000.ToString(),
                     ToleranceItems = new[]
                     {
                         new ToleranceItemModel(SamplePropertyCategoryType.Sample.ToString(), "ColorDiffFormula_DE2000", null, 1d)
@@ -178,7 +179,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 },
                 new ToleranceModel
                 {
-                    Name = ColorimetricToleranceType.CMCDE.ToString(),
+                    Name = ToleranceType.CMCDE.ToString(),
                     ToleranceItems = new[]
                     {
                         new ToleranceItemModel(SamplePropertyCategoryType.Sample.ToString(), "ColorDiffFormula_CMCDE", null, 1d)
@@ -191,7 +192,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 },
                 new ToleranceModel
                 {
-                    Name = ColorimetricToleranceType.DeltaLab.ToString(),
+                    Name = ToleranceType.DeltaLab.ToString(),
                     ToleranceItems = new[]
                     {
                         new ToleranceItemModel(SamplePropertyCategoryType.Sample.ToString(), "ColorDiff_CIELAB_L", -0.8,
@@ -204,7 +205,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 },
                 new ToleranceModel
                 {
-                    Name = ColorimetricToleranceType.DeltaLCH.ToString(),
+                    Name = ToleranceType.DeltaLCH.ToString(),
                     ToleranceItems = new[]
                     {
                         new ToleranceItemModel(SamplePropertyCategoryType.Sample.ToString(), "ColorDiff_CIELAB_L", -0.8,
@@ -217,7 +218,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 },
                 new ToleranceModel
                 {
-                    Name = ColorimetricToleranceType.Density.ToString(),
+                    Name = ToleranceType.Density.ToString(),
                     IsDensityTolerance = true,
                     ToleranceItems = new[]
                     {
@@ -236,7 +237,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 {
                     new ToleranceModel()
                     {
-                        Name = ColorimetricToleranceType.None.ToString()
+                        Name = ToleranceType.None.ToString()
                     }
                 }.Concat(toleranceModels).ToArray()
                 : toleranceModels;
