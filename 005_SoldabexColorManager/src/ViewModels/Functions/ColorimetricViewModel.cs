@@ -169,6 +169,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                     // An unknown function value throws here.
                     throw new ArgumentOutOfRangeException();
             }
+            ChartModel.IsAutoFitAxes = Setting.IsAutoFitChart;
         }
 
         Func<double?, string> GetFormatter(string valueName)
@@ -418,6 +419,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
         /// </summary>
         void RefreshChart()
         {
+            ChartModel.Observer = ColorSetting.Observer;
             {
                 var chart = ChartModel as ColorChartViewModel;
                 if (chart != null)

@@ -471,6 +471,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             var sample = SampleList.ElementAt(dataGrid.SelectedIndex);
             if (!((ShellViewModel)Shell).DialogSetToBeStandardEnsure(sample.Name)) return;
             WorkContext.Target = new Standard(sample, false);
+            EventAggregator.PublishOnUIThread(new TargetChangedMessage(WorkContext.Target));
         }
 
         private bool CanExecuteCopy(object obj)
