@@ -1,8 +1,8 @@
 // Stand-in for Caliburn.Micro's cal:Message.Attach (the library is not served), in the one form the views use:
 // "[Event Click] = [Action Name(arguments)]", several separated by ";". When the event fires, the method of that
 // name and argument count is called on the nearest data context, from the element up, that has it. An argument is
-// $dataContext (the element's data context), $source (the element), $eventArgs, or Element.Property (a property
-// path of a named element of the view, or of the data context when no element has that name).
+// $dataContext (the element's data context), $source (the element), $eventArgs or a named element of the view, each
+// optionally followed by a property path ($dataContext.Value, ResultsDataGrid.SelectedItems); other text is a literal.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -74,19 +74,29 @@ namespace Caliburn.Micro
 
         private static object Evaluate(FrameworkElement element, string parameter, RoutedEventArgs args)
         {
-            switch (parameter)
+            var dot = parameter.IndexOf('.');
+            var head = dot < 0 ? parameter : parameter.Substring(0, dot);
+            var path = dot < 0 ? null : parameter.Substring(dot + 1);
+            object source;
+            switch (head)
             {
                 case "$dataContext":
-                    return element.DataContext;
+                    source = element.DataContext;
+                    break;
                 case "$source":
-                    return element;
+                    source = element;
+                    break;
                 case "$eventArgs":
-                    return args;
+                    source = args;
+                    break;
+                default:
+                    source = FindName(element, head);
+                    if (source == null)
+                        return parameter;
+                    break;
             }
-            var dot = parameter.IndexOf('.');
-            var named = dot < 0 ? null : FindName(element, parameter.Substring(0, dot));
-            var source = named ?? element.DataContext;
-            var path = named != null ? parameter.Substring(dot + 1) : parameter;
+            if (path == null)
+                return source;
             // A binding reads the path, as Caliburn does for element properties.
             var probe = new FrameworkElement();
             BindingOperations.SetBinding(probe, FrameworkElement.TagProperty, new Binding(path) { Source = source });

@@ -75,7 +75,17 @@ namespace YD50Simulator
                 if (line == "quit")
                     return 0;
                 if (line == "measure")
-                    Console.WriteLine(device.SendMeasurement() ? "Measurement sent" : "No driver connected");
+                {
+                    // An unreadable spectrum refuses the measurement, as it does the driver's.
+                    try
+                    {
+                        Console.WriteLine(device.SendMeasurement() ? "Measurement sent" : "No driver connected");
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("Measurement refused: {0}", ex.Message);
+                    }
+                }
                 else if (line.Length > 0)
                     Console.WriteLine("Commands: measure, quit");
             }

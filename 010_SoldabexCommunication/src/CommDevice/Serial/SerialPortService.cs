@@ -4,6 +4,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Management;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Soldabex.LanguageTrans;
 using ToastNotificationMsg;
 
@@ -34,7 +35,7 @@ namespace Soldabex.Communication.CommDevice.Serial
     /// <summary>
     /// Serial ports that appeared (Insertion) or went away (Removal).
     /// </summary>
-    public class PortsChangedArgs
+    public class PortsChangedArgs : EventArgs
     {
         public PortsChangedArgs(EventType eventType, SerialPortInformation[] serialPorts)
         {
@@ -48,12 +49,18 @@ namespace Soldabex.Communication.CommDevice.Serial
     }
 
     /// <summary>
-    /// Lists the serial ports.
+    /// Lists the serial ports and watches them come and go.
     /// </summary>
     public static class SerialPortService
     {
+        private const int WatchInterval = 1000;
         // The setup class of serial and parallel ports.
         private const string PortsClassGuid = "{4d36e978-e325-11ce-bfc1-08002be10318}";
+
+        private static readonly object _watchLock = new object();
+        private static EventHandler<PortsChangedArgs> _portsChanged;
+        private static Timer _watchTimer;
+        private static SerialPortInformation[] _knownPorts;
 
         /// <summary>
         /// The serial ports present now. On Windows their descriptions come from the device
@@ -82,6 +89,38 @@ namespace Soldabex.Communication.CommDevice.Serial
         }
 
         /// <summary>
+        /// Raised from a worker thread when ports appear or go away; the ports are looked at while
+        /// anything is subscribed.
+        /// </summary>
+        public static event EventHandler<PortsChangedArgs> PortsChanged
+        {
+            add
+            {
+                lock (_watchLock)
+                {
+                    _portsChanged += value;
+                    if (_watchTimer == null)
+                    {
+                        _knownPorts = SerialPorts;
+                        _watchTimer = new Timer(Watch, null, WatchInterval, WatchInterval);
+                    }
+                }
+            }
+            remove
+            {
+                lock (_watchLock)
+                {
+                    _portsChanged -= value;
+                    if (_portsChanged == null && _watchTimer != null)
+                    {
+                        _watchTimer.Dispose();
+                        _watchTimer = null;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// Tells the user the state of the instrument connection.
         /// </summary>
         public static void showConnectStatusToastMessTordaro(EventType eventType)
@@ -89,6 +128,31 @@ namespace Soldabex.Communication.CommDevice.Serial
             // On a failure the caller has just shown why; a toast now would replace that text.
             if (eventType == EventType.Removal)
                 ToastInfo.ShowToastInfo(S._("s_ThereIsNotInstrumentConnected"));
+        }
+
+        private static void Watch(object state)
+        {
+            if (!Monitor.TryEnter(_watchLock))
+                return;
+            try
+            {
+                var ports = SerialPorts;
+                var inserted = ports.Where(x => _knownPorts.All(k => k.PortName != x.PortName)).ToArray();
+                var removed = _knownPorts.Where(x => ports.All(p => p.PortName != x.PortName)).ToArray();
+                _knownPorts = ports;
+                if (removed.Length > 0)
+                    _portsChanged?.Invoke(null, new PortsChangedArgs(EventType.Removal, removed));
+                if (inserted.Length > 0)
+                    _portsChanged?.Invoke(null, new PortsChangedArgs(EventType.Insertion, inserted));
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.TraceWarning("Looking up the serial ports failed: {0}", ex.Message);
+            }
+            finally
+            {
+                Monitor.Exit(_watchLock);
+            }
         }
     }
 }

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Soldabex.ColorManager
+{
+    public partial class App : Application
+    {
+    }
+}
