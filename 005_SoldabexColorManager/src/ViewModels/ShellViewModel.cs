@@ -284,13 +284,13 @@ namespace Soldabex.ColorManager.ViewModels
                 if (body is ConnectionProgressRequest req)
                 {
                     var model = new SelectBluetoothViewModel(_bluetoothModuleSlaveDevices);
+                    _selectedDevice = null;
                     if (await DialogHelper.ShowDialogAsync(model) == true)
                     {
                         _selectedDevice = model.BlueToothDevice;
                     }
                     // The event is set whether the dialog was accepted or cancelled. Otherwise
-                    // DoConnectionWork would wait forever. On cancel, _selectedDevice is not
-                    // assigned here.
+                    // DoConnectionWork would wait forever. On cancel, _selectedDevice stays null.
                     _selectDeviceDoneEvent.Set();
                 }
               
