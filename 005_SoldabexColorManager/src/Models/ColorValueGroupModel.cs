@@ -10,7 +10,6 @@ using Soldabex.DataCore;
 using Soldabex.InstrumentCore.Densitometer;
 using Brush = System.Windows.Media.Brush;
 using SolidColorBrush = System.Windows.Media.SolidColorBrush;
-using Color = System.Windows.Media.Color;
 
 namespace Soldabex.ColorManager.Models
 {
@@ -166,7 +165,7 @@ namespace Soldabex.ColorManager.Models
                 color = M3.ToColorData().PseudoColor;
             }
             
-            return new SolidColorBrush(Color.FromRgb(color.R,color.G,color.B));
+            return new SolidColorBrush(System.Windows.Media.Color.FromRgb(color.R,color.G,color.B));
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using Soldabex.ColorManager.DbConnection;
 using Soldabex.ColorManager.Models;
 using Soldabex.ColorManager.Utility;
 using Soldabex.DataCore;
+using Tolerance = Soldabex.ColorDb.Tolerance;
 
 namespace Soldabex.ColorManager.ViewModels.Db
 {
@@ -370,13 +371,16 @@ namespace Soldabex.ColorManager.ViewModels.Db
             {
                 // Replaces the entry at the same position so list order is kept.
                 int index = Tolerances.IndexOf(tolerance);
-                Tolerances[index] = vm.Tolerance;
-                // The old tolerance is removed from the edited sample, but the replacement
-                // returned by the dialog is not added to it.
+                var newTolerance = vm.Tolerance;
+                Tolerances[index] = newTolerance;
+                // The old tolerance is detached from the edited sample (so it is deleted on save)
+                // and the replacement returned by the dialog takes its place.
                 if (_colorSample != null && _colorSample.Tolerances.Contains(tolerance))
                 {
                     _colorSample.Tolerances.Remove(tolerance);
+                    tolerance.ColorSample = null;
                 }
+                _colorSample?.Tolerances.Add(newTolerance);
             }
         }
 

@@ -34,30 +34,31 @@ namespace Soldabex.ColorManager.ViewModels.Db {
         }
 
         private Func<ColorValue, bool> GetDensityFilter() {
-            // The density filter is a substring match on the stored value text. For example, a
-            // spot color at 550 gives "Spot 550".
-            var condition = $"{DensityColor}";
+            // The density filter matches the stored value text "<colour> <absolute> <status or
+            // wavelength> <density>": the colour as its first word, the status (or, for a spot
+            // color, the wavelength) as a word inside. For example, a spot color at 550 gives
+            // "Spot " and " 550 ", matching "Spot False 550 1.2340".
+            var color = DensityColor == null ? "" : $"{DensityColor} ";
+            var condition = "";
             if (DensityColor == Density.DensityColor.Spot) {
                 if (SpotWavelength != null) {
-                    condition += $" {SpotWavelength}";
+                    condition = $" {SpotWavelength} ";
                 }
             }
             else if (DensityStatus != null) {
-                // When a status is set and the color is not a spot color, the condition becomes
-                // only the status, with a leading space; the color is dropped.
-                condition = $" {DensityStatus}";
+                condition = $" {DensityStatus} ";
             }
 
             if (MeasurementCondition != null) {
                 var mc = MeasurementCondition.ToString();
                 return x => (x.MeasurementSpecification.MeasurementCondition == mc) &&
                             (x.ColorValueType == "SPECTRA" ||
-                             x.ColorValueType == "DENSITY" && x.Value.Contains(condition));
+                             x.ColorValueType == "DENSITY" && x.Value.StartsWith(color) && x.Value.Contains(condition));
             }
 
             return x =>
                 x.ColorValueType == "SPECTRA" ||
-                x.ColorValueType == "DENSITY" && x.Value.Contains(condition);
+                x.ColorValueType == "DENSITY" && x.Value.StartsWith(color) && x.Value.Contains(condition);
         }
 
         public Func<ColorSample, bool> GetColorSampleFilter() {

@@ -10,7 +10,6 @@ using Soldabex.ColorManager.Models;
 using Soldabex.ColorManager.Settings;
 using Soldabex.ColorManager.ViewModels.Widgets;
 using Soldabex.ColorManager.Views;
-using Soldabex.ColorManager.Views.Widgets;
 using Soldabex.Density;
 using Soldabex.InstrumentCore.Densitometer;
 using Soldabex.LanguageTrans;
@@ -65,7 +64,8 @@ namespace Soldabex.ColorManager.ViewModels.Db
 
             // 設定 DataContext。
             Model = new ToleranceSettingViewModel(ToleranceSettingViewModel.GetDefaultToleranceModels(false),
-                measConds, null, null, null, saveToConfig: true);
+                measConds, illuminantObservers, ToleranceSettingViewModel.GetDefaultDensityStatusValues(),
+                ToleranceSettingViewModel.GetDefaultDensityTypes(), isColorDiffFormulaFactorsEditable: true);
         }
 
         #endregion
@@ -275,11 +275,9 @@ namespace Soldabex.ColorManager.ViewModels.Db
                     Model.ToleranceModel =
                         Model.ToleranceModels.First(x => x.Name == ToleranceType.CIEDE1994.ToString());
                     Model.ToleranceModel.GetItem("ColorDiffFormula_DE1994").Upper = tolerance.DeltaE;
-                    // The factors are written through GetFactorModel keys, which differ from the
-                    // keys GetFactor reads in the getter.
-                    Model.ToleranceModel.GetFactorModel("CIEDE94FactorL").Value = tolerance.KL;
-                    Model.ToleranceModel.GetFactorModel("CIEDE94FactorC").Value = tolerance.KC;
-                    Model.ToleranceModel.GetFactorModel("CIEDE94FactorH").Value = tolerance.KH;
+                    Model.ToleranceModel.GetFactorModel("KL94").Value = tolerance.KL;
+                    Model.ToleranceModel.GetFactorModel("KC94").Value = tolerance.KC;
+                    Model.ToleranceModel.GetFactorModel("KH94").Value = tolerance.KH;
                 }
                 else if (value is ToleranceCIEDE2000)
                 {
@@ -287,9 +285,9 @@ namespace Soldabex.ColorManager.ViewModels.Db
                     Model.ToleranceModel =
                         Model.ToleranceModels.First(x => x.Name == ToleranceType.CIEDE2000.ToString());
                     Model.ToleranceModel.GetItem("ColorDiffFormula_DE2000").Upper = tolerance.DeltaE;
-                    Model.ToleranceModel.GetFactorModel("CIEDE00FactorL").Value = tolerance.KL;
-                    Model.ToleranceModel.GetFactorModel("CIEDE00FactorC").Value = tolerance.KC;
-                    Model.ToleranceModel.GetFactorModel("CIEDE00FactorH").Value = tolerance.KH;
+                    Model.ToleranceModel.GetFactorModel("KL00").Value = tolerance.KL;
+                    Model.ToleranceModel.GetFactorModel("KC00").Value = tolerance.KC;
+                    Model.ToleranceModel.GetFactorModel("KH00").Value = tolerance.KH;
                 }
                 else if (value is ToleranceCMCDE)
                 {
@@ -298,8 +296,8 @@ namespace Soldabex.ColorManager.ViewModels.Db
                         Model.ToleranceModels.First(x => x.Name == ToleranceType.CMCDE.ToString());
                     Model.ToleranceModel.GetItem("ColorDiffFormula_CMCDE").Upper = tolerance.DeltaE;
                     // CMC sets only the L and C factors, matching the getter.
-                    Model.ToleranceModel.GetFactorModel("CMCDEFactorL").Value = tolerance.KL;
-                    Model.ToleranceModel.GetFactorModel("CMCDEFactorC").Value = tolerance.KC;
+                    Model.ToleranceModel.GetFactorModel("KLcmc").Value = tolerance.KL;
+                    Model.ToleranceModel.GetFactorModel("KCcmc").Value = tolerance.KC;
                 }
                 else if (value is ToleranceDeltaLab)
                 {
