@@ -33,9 +33,6 @@ namespace Soldabex.ColorManager
         protected override void Configure()
         {
             LocalUtil.LoadCulture();
-            ThemeManager.ChangeAppStyle(Application.Current, ThemeManager.GetAccent(AppConfig.GetAppSetting("AccentColorName")),
-                ThemeManager.GetAppTheme(AppConfig.GetAppSetting("AppThemeName")));
-
             _systemConfig = LoadSystemConfig();
             var eventAggregator = new EventAggregator();
             _container = new CompositionContainer(new AggregateCatalog(AssemblySource.Instance.Select(x => new AssemblyCatalog(x))));
@@ -76,8 +73,11 @@ namespace Soldabex.ColorManager
             return _container.GetExportedValues<object>(contract).FirstOrDefault();
         }
 
+        /// <summary>Applies the saved theme to the loaded application resources, then shows the shell.</summary>
         protected override void OnStartup(object sender, StartupEventArgs e)
         {
+            ThemeManager.ChangeAppStyle(Application.Current, ThemeManager.GetAccent(AppConfig.GetAppSetting("AccentColorName")),
+                ThemeManager.GetAppTheme(AppConfig.GetAppSetting("AppThemeName")));
             DisplayRootViewFor<IShell>();
         }
 
