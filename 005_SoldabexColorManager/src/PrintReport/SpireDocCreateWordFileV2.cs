@@ -58,9 +58,10 @@ namespace Soldabex.ColorManager.PrintReport
                 {
                     body.AppendChild(new Paragraph(new Run(new RunProperties(new Bold()), new Text(section.Heading))));
                     var table = new Table(new TableProperties(new TableBorders(
-                        new TopBorder { Val = BorderValues.Single }, new BottomBorder { Val = BorderValues.Single },
-                        new LeftBorder { Val = BorderValues.Single }, new RightBorder { Val = BorderValues.Single },
-                        new InsideHorizontalBorder { Val = BorderValues.Single }, new InsideVerticalBorder { Val = BorderValues.Single })));
+                        new TopBorder { Val = BorderValues.Single }, new LeftBorder { Val = BorderValues.Single },
+                        new BottomBorder { Val = BorderValues.Single }, new RightBorder { Val = BorderValues.Single },
+                        new InsideHorizontalBorder { Val = BorderValues.Single }, new InsideVerticalBorder { Val = BorderValues.Single })),
+                        new TableGrid(new GridColumn(), new GridColumn(), new GridColumn()));
                     foreach (var row in section.Rows)
                     {
                         var tableRow = table.AppendChild(new TableRow());
