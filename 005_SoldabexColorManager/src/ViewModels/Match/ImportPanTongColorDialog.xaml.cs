@@ -523,11 +523,11 @@ namespace Soldabex.ColorManager.ViewModels.Match
 
 				if (Obser == "10°" || Obser == "10" || Obser == "10deg" || Obser == "10degree")
 				{
-					std.StdObser = StandardObserver.STDOBSER1964_10;
+					std.StdObser = StandardObserver.CIE1964;
 				}
 				else if (Obser == "2°" || Obser == "2" || Obser == "2deg" || Obser == "2degree")
 				{
-					std.StdObser = StandardObserver.STDOBSER1931_2;
+					std.StdObser = StandardObserver.CIE1931;
 				}
 				else
 				{
@@ -603,6 +603,7 @@ namespace Soldabex.ColorManager.ViewModels.Match
 					var x = Yxycellx.GetDouble();
 					var Yxyceyy = Yxycellx.CellRight();
 					var y = Yxyceyy.GetDouble();
+					colorData.Yxy = new CIEYxy(Y, x, y);
 				}
 				if (config.LabStartColumn != null)
 				{
@@ -615,6 +616,8 @@ namespace Soldabex.ColorManager.ViewModels.Match
 					var b = Labceyy.GetDouble();
 					labs.Add(new CIELAB(L, a, b));
 				}
+				else
+					labs.Add(null);
 				data.Add(colorData);
 			}
 			List<PanTongColor> colors = new List<PanTongColor>();
@@ -628,8 +631,8 @@ namespace Soldabex.ColorManager.ViewModels.Match
 				// the same row.
 				std.SampleRemarks = config.SampleRemarksColumn != null ? remarks[i] : null;
 				std.SampleNames = nameColumn != null ? names[i] : null;
-				ReadIllumObserFromSheet(sheet, i + 2, config, ref std);
-				ReadDateTimeFromSheet(sheet, i + 2, config, ref std);
+				ReadIllumObserFromSheet(sheet, config.StartRow + i, config, ref std);
+				ReadDateTimeFromSheet(sheet, config.StartRow + i, config, ref std);
 				if (config.IfNot45_0)
 				{
 					if (config.ScModeSetting == default(ScModeSetting) || config.ScModeSetting == ScModeSetting.SCI)
