@@ -35,7 +35,10 @@ namespace SQLite.CodeFirst
             if (context.Database.SqlQuery<long>("SELECT count(*) FROM sqlite_master WHERE type = 'table'").Single() > 0)
                 return;
 
-            var storeModel = _modelBuilder.Build(context.Database.Connection).StoreModel;
+            // One model builder serves every database of the context type; Build is not thread-safe.
+            EdmModel storeModel;
+            lock (_modelBuilder)
+                storeModel = _modelBuilder.Build(context.Database.Connection).StoreModel;
             using (var transaction = context.Database.BeginTransaction())
             {
                 foreach (var sql in CreateStatements(storeModel.Container))
