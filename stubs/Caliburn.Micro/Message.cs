@@ -2,7 +2,8 @@
 // "[Event Click] = [Action Name(arguments)]", several separated by ";". When the event fires, the method of that
 // name and argument count is called on the nearest data context, from the element up, that has it. An argument is
 // $dataContext (the element's data context), $source (the element), $eventArgs or a named element of the view, each
-// optionally followed by a property path ($dataContext.Value, ResultsDataGrid.SelectedItems); other text is a literal.
+// optionally followed by a property path ($dataContext.Value, ResultsDataGrid.SelectedItems); other text ('quoted' or
+// not) is a literal, converted to the parameter's type.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -90,6 +91,8 @@ namespace Caliburn.Micro
                     source = args;
                     break;
                 default:
+                    if (parameter.StartsWith("'") && parameter.EndsWith("'"))
+                        return parameter.Substring(1, parameter.Length - 2);
                     source = FindName(element, head);
                     if (source == null)
                         return parameter;
@@ -117,7 +120,7 @@ namespace Caliburn.Micro
         {
             if (value == null || type.IsInstanceOfType(value))
                 return value;
-            return System.Convert.ChangeType(value, type);
+            return System.Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type);
         }
     }
 }
