@@ -746,15 +746,15 @@ namespace Soldabex.ColorManager.Models
             this._formula = new Formula(_illuminant, _observer);
             _colorData = this.Sample?.GetColorData(this.Channel);
             _densityData = this.Sample?.GetDensityData(this.Channel);
-            // When the sample stores no density data it is derived from the spectrum, always with
-            // status T, whatever _densityStatus holds.
+            // When the sample stores no density data it is derived from the spectrum, in the
+            // model's density status.
             if (_densityData == null)
             {
                 if (_colorData?.SpectralData != null)
                     _densityData = new DensityData(
                         _colorData.SpectralData,
                         _densityColor,
-                        Soldabex.Density.DensityStatus.T);
+                        _densityStatus);
             }
             // Without colour data every derived value is cleared, so stale results from a previous
             // channel or sample are never shown. PseudoColor becomes a default sRGB, not null.

@@ -141,11 +141,11 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             // values.
             if (Sample.Target != null && Sample.Sample != null)
             {
-                // The casts assume GetValue returns a boxed double for these keys. Any other boxed
-                // type throws InvalidCastException.
-                var c = (double)Sample.GetValue("DensityDiff_C");
-                var m = (double)Sample.GetValue("DensityDiff_M");
-                var y = (double)Sample.GetValue("DensityDiff_Y");
+                // GetValue returns a boxed double for these keys, or null when the sample or the
+                // target has no density; that shows as NaN, with no arrow.
+                var c = (double?)Sample.GetValue("DensityDiff_C") ?? double.NaN;
+                var m = (double?)Sample.GetValue("DensityDiff_M") ?? double.NaN;
+                var y = (double?)Sample.GetValue("DensityDiff_Y") ?? double.NaN;
 
                 ChartModel.C.Value = c;
                 ChartModel.M.Value = m;

@@ -220,8 +220,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
 
             // The models are created here, so the PaperWhite setter and the handlers must not run
             // before OnInitialize.
-            SolidColor = new DensityModel(ColorSetting);
-            TintColor = new DensityModel(ColorSetting);
+            SolidColor = new DensityModel(ColorSetting) { DensityColor = Setting.DensityColor };
+            TintColor = new DensityModel(ColorSetting) { DensityColor = Setting.DensityColor };
         }
     }
 }

@@ -173,10 +173,13 @@ namespace Soldabex.ColorManager.ViewModels.Functions
 
             // The reading is converted right away, relative to PaperDensity, which may be null.
             var item = new DensityModel(ColorSetting, message.Result, PaperDensity);
+            // Only C, M, Y and K have an item; a reading without density (Auto) or a spot reading
+            // is ignored.
+            if (item.AutoColor < DensityColor.C || item.AutoColor > DensityColor.K)
+                return;
             if (MeasurementType == "Ds")//测量：纯色密度
             {
-                // AutoColor is used as a 1-based index into TviItems ordered C, M, Y, K. A value
-                // of 0 or anything above 4 would fall outside the array.
+                // AutoColor is used as a 1-based index into TviItems ordered C, M, Y, K.
                 CurrentTviItem = TviItems[(int)item.AutoColor - 1];
                 CurrentTviItem.SolidDensity = item;
 

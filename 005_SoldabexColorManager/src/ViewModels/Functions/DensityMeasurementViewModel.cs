@@ -52,9 +52,9 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 return null;
 
             if (IsPaperWhiteBase)
-                return new DensityModel(ColorSetting, sample, WorkContext.PaperWhite);
+                return new DensityModel(ColorSetting, sample, WorkContext.PaperWhite) { DensityColor = densityColor };
             else
-                return new DensityModel(ColorSetting, sample, null);
+                return new DensityModel(ColorSetting, sample, null) { DensityColor = densityColor };
         }
 
         public string DensityColor => DensityData?.DensityLabel;
@@ -81,9 +81,9 @@ namespace Soldabex.ColorManager.ViewModels.Functions
         {
 
             string targetDensityColor = densityColor.ToString();
-            // Searches from the end for the newest sample whose detected channel matches. The
-            // found sample is then built with channel C regardless of which channel was requested.
-            return GetDensityData(WorkContext.LatestData.FindLast(x => getDensityColor(x) == targetDensityColor), Soldabex.Density.DensityColor.C);
+            // Searches from the end for the newest sample whose detected channel matches, and reads
+            // it in that channel.
+            return GetDensityData(WorkContext.LatestData.FindLast(x => getDensityColor(x) == targetDensityColor), densityColor);
         }
 
         /// <summary>
@@ -134,8 +134,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             if (res == null)
                 return;
 
-            // The reading is also kept as the current sample, so the next activation re-adds it to
-            // LatestData.
+            // The reading is also kept as the current sample, which the next activation shows
+            // unless LatestData already holds it.
             WorkContext.CurrentSampleTordaro = res;
 
             var message = new MeasurementResultMessage(res, MeasurementResultSource.PC);
@@ -149,7 +149,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 return;
 
             Setting.DensityColor = message.DensityColor;
-            NotifyOfPropertyChange(nameof(DensityColor));
+            // The shown densities are read in the new colour.
+            NotifyOfPropertyChange(null);
             // The per-channel latest panel is shown only in Auto mode, where each reading may
             // belong to a different channel.
             IsShowLatest = Setting.DensityColor == Soldabex.Density.DensityColor.Auto;
@@ -189,9 +190,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             if (IsPaperWhiteBase && Soldabex.ColorManager.WorkContext.Instance.PaperWhite == null)
                 Soldabex.ColorManager.WorkContext.Instance.LatestData.Clear();
 
-            // Replaying the current sample on every activation adds it to LatestData again each
-            // time.
-            if (WorkContext.CurrentSampleTordaro != null)
+            // The current sample (perhaps measured on another page) is added once.
+            if (WorkContext.CurrentSampleTordaro != null && !WorkContext.LatestData.Contains(WorkContext.CurrentSampleTordaro))
             {
                 Handle(new MeasurementResultMessage(WorkContext.CurrentSampleTordaro, MeasurementResultSource.PC));
             }

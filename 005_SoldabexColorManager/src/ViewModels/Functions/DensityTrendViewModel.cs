@@ -18,6 +18,7 @@ using static Soldabex.LanguageTrans.S;
 namespace Soldabex.ColorManager.ViewModels.Functions
 {
     [BriefView(typeof(DensityTrendViewModel), Icon = "PackIconOcticons,Graph")]
+    [FunctionSetting(typeof(DensityTrendSetting))]
     internal class DensityTrendViewModel : WhiteBaseCustomizableFunctionViewModel<DensityTrendSetting>,
         IHandleMeasurement,
         IHandle<TargetChangedMessage>,
@@ -284,9 +285,10 @@ namespace Soldabex.ColorManager.ViewModels.Functions
 
             foreach (var s in GetDisplayedSamples())
             {
-                // The absolute view reads samples without a paper base, even in paper-relative
-                // mode, unlike ShowDelta and the live handler.
-                var d = s.GetDensityData(ColorSetting, DensityColor, true);
+                // Read as the live handler reads them: relative to the paper white when there is one.
+                var d = PaperWhite == null
+                    ? s.GetDensityData(ColorSetting, DensityColor, true)
+                    : s.GetDensityData(PaperWhite, ColorSetting, DensityColor);
                 if (d != null)
                 {
                     if (DensityColor == DensityColor.Auto)

@@ -17,6 +17,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
     /// the current sample.
     /// </summary>
     [BriefView(typeof(HueErrorGraynessViewModel), Icon = "PackIconFontAwesome,AdjustSolid")]
+    [FunctionSetting(typeof(Settings.HueErrorGraynessSetting))]
     class HueErrorGraynessViewModel : WhiteBaseCustomizableFunctionViewModel<Settings.HueErrorGraynessSetting>,
                                       IHandleMeasurement,
                                       IHandle<PaperWhiteBaseChangedMessage>,

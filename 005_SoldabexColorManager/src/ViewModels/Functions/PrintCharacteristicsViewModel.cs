@@ -28,7 +28,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
     class PrintCharacteristicsViewModel : FunctionViewModel<PrintCharacteristicsSetting>,
                                           IHandleMeasurement,
                                           IHandle<PaperWhiteBaseChangedMessage>,
-                                          IHandle<DensityColorChangedMessage>
+                                          IHandle<DensityColorChangedMessage>,
+                                          IHandle<MeasurementResultMessage>
     {
         #region Overrides of FunctionViewModel
 
@@ -121,6 +122,19 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             }
             var sample = await Shell.DoMeasurement(Shell);
             if (sample == null)
+            {
+                return;
+            }
+            Handle(new MeasurementResultMessage(sample, MeasurementResultSource.PC));
+        }
+
+        /// <summary>
+        /// Readings from the PC and from the instrument's button; without paper white they are dropped.
+        /// </summary>
+        public void Handle(MeasurementResultMessage message)
+        {
+            var sample = message.Result;
+            if (WhiteBase == null)
             {
                 return;
             }

@@ -91,10 +91,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 // The tint is evaluated in the solid's channel so that all three densities refer
                 // to the same colour.
                 TintColor.DensityColor = SolidColor.DensityColor;
-                // The paper density is taken in that same channel, in the configured density
-                // status, and passed to the formula together with the solid and tint densities.
-                var whiteBase = Paper.GetDensityData(ColorSetting.Channel, SolidColor.DensityColor, ColorSetting.DensityStatus, false);
-                ToneValue = Formula.CalculateToneValueByYuleNielsen(whiteBase.Density,
+                // Both densities are already relative to the paper, so the paper density passed is 0.
+                ToneValue = Formula.CalculateToneValueByYuleNielsen(0,
                                                                     SolidColor.Density,
                                                                     TintColor.Density,
                                                                     Setting.YuleNielsonFactor);

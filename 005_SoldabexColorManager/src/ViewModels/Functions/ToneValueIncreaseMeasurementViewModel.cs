@@ -23,7 +23,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
     [BriefView(typeof(ToneValueIncreaseMeasurementViewModel), null, "PackIconFontAwesome,BrailleSolid")]
     [FunctionSetting(typeof(ToneValueIncreaseSetting), typeof(ToneValueIncreaseSettingViewModel))]
     sealed class ToneValueIncreaseMeasurementViewModel : FunctionViewModel<ToneValueIncreaseSetting>, IHandleMeasurement,
-        IHandle<DensityColorChangedMessage>, IHandle<PaperWhiteBaseChangedMessage>
+        IHandle<DensityColorChangedMessage>, IHandle<PaperWhiteBaseChangedMessage>, IHandle<MeasurementResultMessage>
     {
         /// <summary>
         /// One icon per tint patch, indexed in order; more than four tint patches in the setting

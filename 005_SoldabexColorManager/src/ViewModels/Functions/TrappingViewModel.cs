@@ -191,11 +191,11 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 double inkDensity, firstDensity, secondDensity, overprintDensity;
 
                 // In Auto mode the overprint's density colour picks the channel for all four
-                // values, so the inks are read in the filter that suits the overprint.
+                // values, so the inks are read in the filter that suits the overprint. Those
+                // densities are already relative to the paper, so the paper passed is 0.
                 if (Setting.DensityColor == DensityColor.Auto)
                 {
-                    inkDensity = PaperWhite.GetDensityData(ColorSetting, Overprint.DensityColor, false)
-                        .Density;
+                    inkDensity = 0;
 
                     firstDensity = FirstInk.GetDensity(Overprint.DensityColor);
                     secondDensity = SecondInk.GetDensity(Overprint.DensityColor);
@@ -203,13 +203,14 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 }
                 else
                 {
-                    // A missing paper spot density becomes NaN, which the formula then carries
-                    // into the result.
+                    // Spot densities at one wavelength are absolute, so the paper's is passed. A
+                    // missing paper spot density becomes NaN, which the formula then carries into
+                    // the result.
                     inkDensity = PaperWhite.GetSpotDensity(ColorSetting.Channel, Overprint.SpotWavelength) ?? double.NaN;
 
                     firstDensity = FirstInk.GetSpotDensity(Overprint.SpotWavelength);
                     secondDensity = SecondInk.GetSpotDensity(Overprint.SpotWavelength);
-                    overprintDensity = Overprint.SpotDensity;
+                    overprintDensity = Overprint.GetSpotDensity(Overprint.SpotWavelength);
                 }
 
                 // The formulas return percentages; dividing by 100 gives a fraction, e.g. 85
