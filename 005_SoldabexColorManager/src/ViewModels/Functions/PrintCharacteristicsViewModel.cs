@@ -199,8 +199,11 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             TintColors.Clear();
             ChartModel.Clear();
             ChartModel.MeasurementSeries.Values.Add(new ScatterPoint(0,0));
-            // The top step is the solid, so a fresh run starts there.
+            // The top step is the solid, so a fresh run starts there, and the steps cannot be left
+            // until it is measured.
             ChartModel.CurrentToneValueTarget = Setting.ToneValueCount;
+            NotifyOfPropertyChange(() => CanNavigateNext);
+            NotifyOfPropertyChange(() => CanNavigatePrevious);
         }
 
         #region Chart

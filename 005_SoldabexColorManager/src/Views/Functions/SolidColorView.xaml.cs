@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Soldabex.ColorManager.Views.Functions
+{
+    public partial class SolidColorView : UserControl
+    {
+    }
+}
