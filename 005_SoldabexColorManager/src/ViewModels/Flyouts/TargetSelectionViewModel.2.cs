@@ -153,10 +153,9 @@ namespace Soldabex.ColorManager.ViewModels.Flyouts
                 return;
             }
 
-            // Two separate Standard instances are built from the one sample, so Standard and
-            // WorkContext.Target are different references.
+            // One Standard instance is both the shown standard and WorkContext.Target.
             Standard = new Standard(sample);
-            WorkContext.Target = new Standard(sample);
+            WorkContext.Target = Standard;
             PrintReport.PrintItemsList.AddStdToPrintList(Standard as Standard);
             Console.WriteLine("Tordaro:  StandardMsg Received!!!!!!");
 
@@ -182,7 +181,7 @@ namespace Soldabex.ColorManager.ViewModels.Flyouts
             {
                 var sample = viewModel.SelectedColor.ToSample();
                 Standard = sample;
-                WorkContext.Target = new Standard(sample);
+                WorkContext.Target = Standard;
 
                 EventAggregator.PublishOnUIThread(new TargetChangedMessage(WorkContext.Target));
             }

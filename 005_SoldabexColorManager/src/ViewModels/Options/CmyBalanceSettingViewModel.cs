@@ -6,6 +6,8 @@ namespace Soldabex.ColorManager.ViewModels.Options
 
     internal class CmyBalanceSettingViewModel : OptionBaseViewModel
     {
+        public override string DisplayName => _(nameof(CmyBalanceSettingViewModel));
+
         /// <summary>
         /// Balance is kept between 0.01 and 0.99 in steps of 0.01.
         /// </summary>

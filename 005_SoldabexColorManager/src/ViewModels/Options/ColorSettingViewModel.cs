@@ -25,6 +25,7 @@ namespace Soldabex.ColorManager.ViewModels.Options
         private IColorFormulaFactors _factors;
         private bool _hasFactorH;
         private ToleranceSettingViewModel _toleranceSettingViewModel;
+        private bool _isLoaded;
 
         public MeasurementCondition MeasurementCondition
         {
@@ -165,7 +166,8 @@ namespace Soldabex.ColorManager.ViewModels.Options
 
         protected override void OnActivate()
         {
-            // load from Setting
+            // load from Setting; nothing is written back until every value is loaded
+            _isLoaded = false;
             var cs = ColorSetting;
 
             this.MeasurementCondition = cs.MeasurementCondition;
@@ -198,11 +200,14 @@ namespace Soldabex.ColorManager.ViewModels.Options
                 }
             }
 
+            _isLoaded = true;
             base.OnActivate();
         }
 
         private void UpdateColorSettingTordaro()
         {
+            if (!_isLoaded)
+                return;
             var cs = ColorSetting;
             cs.MeasurementCondition = this.MeasurementCondition;
             // F2 is never stored as the colour-setting illuminant; D50 is stored in its place.

@@ -72,7 +72,7 @@ namespace Soldabex.ColorManager.ViewModels.Options
 
                 // Only the YuleNielsen formula uses per-colour coefficients.
                 HasCoefficients = value == ToneValueFormula.YuleNielsen;
-                if (value == ToneValueFormula)
+                if (value == ToneValueFormula.YuleNielsen)
                 {
                     // Items are rebuilt from the saved factors, so edits not yet saved are
                     // replaced whenever the formula changes.

@@ -20,11 +20,11 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
             get { return _toleranceL; }
             set
             {
-                // The setters never set IsModified, so editing a tolerance here leaves the flag
-                // unchanged.
+                // Each setter marks the panel modified, so the data item page saves the edit.
                 if (value.Equals(_toleranceL)) return;
                 _toleranceL = value;
                 NotifyOfPropertyChange("ToleranceL");
+                IsModified = true;
             }
         }
 
@@ -36,6 +36,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 if (value.Equals(_toleranceA)) return;
                 _toleranceA = value;
                 NotifyOfPropertyChange("ToleranceA");
+                IsModified = true;
             }
         }
 
@@ -47,6 +48,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 if (value.Equals(_toleranceB)) return;
                 _toleranceB = value;
                 NotifyOfPropertyChange("ToleranceB");
+                IsModified = true;
             }
         }
 
@@ -84,6 +86,8 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
 
                 if (_propertySetting.ContainsKey("ShadeTolerance_B"))
                     ToleranceB = Convert.ToDouble(_propertySetting["ShadeTolerance_B"]);
+                // Loading is not an edit.
+                IsModified = false;
             }
         }
 

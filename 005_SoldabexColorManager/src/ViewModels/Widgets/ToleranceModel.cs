@@ -19,8 +19,8 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
 
         public bool HasFactors
         {
-            // True when there are no factors, whether null or empty.
-            get { return Factors == null || Factors.Length == 0; }
+            // False when there are no factors, whether null or empty.
+            get { return Factors != null && Factors.Length > 0; }
         }
 
         public ToleranceItemModel GetItem(string itemName)
