@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Soldabex.ColorManager.Views.Flyouts
+{
+    public partial class TrappingSettingView : UserControl
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Soldabex.ColorManager.Views.Options
+{
+    public partial class LanguageSettingView : UserControl
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Soldabex.ColorManager.Views.Widgets
+{
+    public partial class ColorFormulaFactorsView : UserControl
+    {
+    }
+}
