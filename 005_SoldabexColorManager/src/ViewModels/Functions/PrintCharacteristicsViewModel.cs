@@ -28,7 +28,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
     class PrintCharacteristicsViewModel : FunctionViewModel<PrintCharacteristicsSetting>,
                                           IHandleMeasurement,
                                           IHandle<PaperWhiteBaseChangedMessage>,
-                                          IHandle<DensityColorChangedMessage>
+                                          IHandle<DensityColorChangedMessage>,
+                                          IHandle<MeasurementResultMessage>
     {
         #region Overrides of FunctionViewModel
 
@@ -124,6 +125,19 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             {
                 return;
             }
+            Handle(new MeasurementResultMessage(sample, MeasurementResultSource.PC));
+        }
+
+        /// <summary>
+        /// Readings from the PC and from the instrument's button; without paper white they are dropped.
+        /// </summary>
+        public void Handle(MeasurementResultMessage message)
+        {
+            var sample = message.Result;
+            if (WhiteBase == null)
+            {
+                return;
+            }
             var result = new DensityModel(ColorSetting, sample, WhiteBase);
             var toneValue = (int)ChartModel.CurrentToneValueTarget;
             // Measuring at the top step (ToneValueCount) starts a new series, and that reading
@@ -185,8 +199,11 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             TintColors.Clear();
             ChartModel.Clear();
             ChartModel.MeasurementSeries.Values.Add(new ScatterPoint(0,0));
-            // The top step is the solid, so a fresh run starts there.
+            // The top step is the solid, so a fresh run starts there, and the steps cannot be left
+            // until it is measured.
             ChartModel.CurrentToneValueTarget = Setting.ToneValueCount;
+            NotifyOfPropertyChange(() => CanNavigateNext);
+            NotifyOfPropertyChange(() => CanNavigatePrevious);
         }
 
         #region Chart
