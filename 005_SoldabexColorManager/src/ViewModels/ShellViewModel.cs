@@ -728,11 +728,11 @@ namespace Soldabex.ColorManager.ViewModels
                 }
                 else
                 {
-                    // The setting now follows the instrument. The active view is refreshed so that
-                    // it shows the new condition.
+                    // The setting now follows the instrument. The active function (the value of its
+                    // Lazy entry) is refreshed so that it shows the new condition.
                     colorSetting.MeasurementCondition = Densitometer.MeasurementCondition;
 
-                    if (ActiveItem is PropertyChangedBase propertyChanged)
+                    if ((ActiveItem as Lazy<IFunctionViewModel, BriefViewAttribute>)?.Value is PropertyChangedBase propertyChanged)
                     {
                         propertyChanged.Refresh();
                     }
@@ -783,6 +783,11 @@ namespace Soldabex.ColorManager.ViewModels
 
         public async void Measure(Lazy<IFunctionViewModel, BriefViewAttribute> function)
         {
+            // The function measures as the user sees it: it is opened first unless it is on
+            // screen (activating it again would restart its sequence).
+            if (ActiveItem != function)
+                ActivateItem(function);
+
             // Functions that handle measurement themselves bypass the shared flow. No result
             // message is published for them.
             if (function.Value is IHandleMeasurement handleMeasure)
