@@ -7,25 +7,25 @@ namespace Soldabex.ColorManager.Utility
 {
     /// <summary>
     /// The tolerances a target is judged by under the colour setting: the target's own tolerance whose condition fits
-    /// the setting's channel, illuminant and observer (or density status), else the tolerance set active in the
-    /// tolerance setting.
+    /// the setting's channel, illuminant and observer (or density status), or that has no condition and so applies
+    /// under every one, else the tolerance set active in the tolerance setting.
     /// </summary>
     internal static class StandardToleranceExtensions
     {
         public static ITolerance GetColorTolerance(this IStandard standard, ColorSetting colorSetting, ToleranceSetting toleranceSetting = null)
         {
-            return standard.Tolerances?.FirstOrDefault(x => !Tolerance.IsDensityTolerance(x) && x.Condition is ColorToleranceCondition c
+            return standard.Tolerances?.FirstOrDefault(x => !Tolerance.IsDensityTolerance(x) && (x.Condition == null || x.Condition is ColorToleranceCondition c
                        && (c.MeasurementCondition == null || c.MeasurementCondition == colorSetting.Channel)
                        && (c.Illuminant == null || c.Illuminant == colorSetting.Illuminant)
-                       && (c.Observer == null || c.Observer == colorSetting.Observer))
+                       && (c.Observer == null || c.Observer == colorSetting.Observer)))
                    ?? FromSetting(toleranceSetting, false);
         }
 
         public static ITolerance GetDensityTolerance(this IStandard standard, ColorSetting colorSetting, ToleranceSetting toleranceSetting)
         {
-            return standard.Tolerances?.FirstOrDefault(x => Tolerance.IsDensityTolerance(x) && x.Condition is DensityToleranceCondition c
+            return standard.Tolerances?.FirstOrDefault(x => Tolerance.IsDensityTolerance(x) && (x.Condition == null || x.Condition is DensityToleranceCondition c
                        && (c.MeasurementCondition == null || c.MeasurementCondition == colorSetting.Channel)
-                       && (c.DensityStatus == null || c.DensityStatus == colorSetting.DensityStatus))
+                       && (c.DensityStatus == null || c.DensityStatus == colorSetting.DensityStatus)))
                    ?? FromSetting(toleranceSetting, true);
         }
 

@@ -15,9 +15,13 @@ namespace Soldabex.Tests.Density
             Assert.Equal(46.1030, Formula.CalculateToneValueByYuleNielsen(0.10, 1.50, 0.50, 2), 3);
 
             Assert.Equal(13, Formula.CalculateToneValueIncrease(50, 63), 9);
+            // A tint matches the film value it grew from (50 % read at 63 %, 75 % at 88 %), the smallest below them all,
+            // and a solid at 100 % or more.
             var films = new[] { 75, 50, 25 };
-            Assert.Equal(50, Formula.MatchFilmToneValues(films, 60));
-            Assert.Equal(100, Formula.MatchFilmToneValues(films, 95));
+            Assert.Equal(50, Formula.MatchFilmToneValues(films, 63));
+            Assert.Equal(75, Formula.MatchFilmToneValues(films, 88));
+            Assert.Equal(25, Formula.MatchFilmToneValues(films, 20));
+            Assert.Equal(100, Formula.MatchFilmToneValues(films, 100));
         }
 
         // Contrast (1.50 - 1.20) / 1.50; Preucil with C 1.20, M 0.60, Y 0.10: hue error 0.50 / 1.10, grayness 0.10 / 1.20.

@@ -54,5 +54,19 @@ namespace Soldabex.Tests.Functions
             Assert.Null(fallback.GetItem("ColorDiffFormula_DE2000"));
             Assert.False(fallback.GetItem("ColorDiff_CIELAB_L").IsPass(3));
         }
+
+        // A tolerance saved for all measurement conditions comes back from the database without a condition: it applies
+        // under every condition, the colour one to colour and the density one to density.
+        [Fact]
+        public void ToleranceWithoutConditionAppliesUnderEveryCondition()
+        {
+            var color = Tolerance.CreateDe00Tolerance();
+            var density = Tolerance.CreateDensityTolerance();
+            var target = new Standard { Tolerances = new ITolerance[] { density, color } };
+            var setting = new ColorSetting { MeasurementCondition = MeasurementCondition.M2 };
+
+            Assert.Same(color, target.GetColorTolerance(setting));
+            Assert.Same(density, target.GetDensityTolerance(setting, null));
+        }
     }
 }

@@ -160,11 +160,14 @@ namespace Soldabex.Density
 		}
 
 		/// <summary>
-		/// The film value nearest to the measured tone value, or 100 (solid) when that is nearer than any film value.
+		/// The film value the measured tone value grew from: the largest film value not above it (the smallest film
+		/// value when it is below them all), or 100 (solid) when it is 100 or more.
 		/// </summary>
 		public static int MatchFilmToneValues(int[] films, double measured)
 		{
-			return films.Concat(new[] { 100 }).OrderBy(x => Math.Abs(x - measured)).First();
+			if (measured >= 100)
+				return 100;
+			return films.Where(x => x <= measured).DefaultIfEmpty(films.Min()).Max();
 		}
 
 		/// <summary>

@@ -101,9 +101,11 @@ namespace Soldabex.ColorManager.ViewModels.Functions
         protected override void OnActivate()
         {
             base.OnActivate();
+            // A new target's own tolerance may pick another ΔE row, so the rows are rebuilt.
             if (WorkContext.Target != null)
             {
                 SampleAdapter.Target = WorkContext.Target;
+                ReloadColorimetricFunctionModels();
             }
             // The sample is reassigned only when the shared one differs from what the adapter
             // already holds.
@@ -495,12 +497,14 @@ namespace Soldabex.ColorManager.ViewModels.Functions
         public void Handle(TargetChangedMessage message)
         {
             SampleAdapter.Target = message.Target;
+            ReloadColorimetricFunctionModels();
             FillValues();
         }
 
         public void Handle(TargetSelectChangedMessageTordaro message)
         {
             SampleAdapter.Target = message.SelectTarget;
+            ReloadColorimetricFunctionModels();
             FillValues();
         }
 

@@ -215,9 +215,10 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             else
             {
                 var toneMurray = Formula.CalculateToneValueByMurrayDavies(current.SolidDensity.Density, item.Density);
-                // The apparent dot area is snapped to the nearest film value. A match of 100 means
-                // the patch is a solid again, so the reference solid is replaced instead of a TVI
-                // being recorded.
+                // The apparent dot area is matched to the film value it grew from: the largest one
+                // not above it (the smallest when it is below them all). A match of 100 (a reading
+                // of 100 or more) means the patch is a solid again, so the reference solid is
+                // replaced instead of a TVI being recorded.
                 var matchedFilm = Formula.MatchFilmToneValues(FilmToneValues, toneMurray);
                 if (matchedFilm == 100) //用户再次测量纯色，实地色块需要更新
                 {

@@ -190,16 +190,17 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             {
                 double inkDensity, firstDensity, secondDensity, overprintDensity;
 
-                // In Auto mode the overprint's density colour picks the channel for all four
-                // values, so the inks are read in the filter that suits the overprint. Those
-                // densities are already relative to the paper, so the paper passed is 0.
+                // In Auto mode the second ink's density colour picks the channel for all four
+                // values: the trapping formulas read every density through the filter of the
+                // second ink. Those densities are already relative to the paper, so the paper
+                // passed is 0.
                 if (Setting.DensityColor == DensityColor.Auto)
                 {
                     inkDensity = 0;
 
-                    firstDensity = FirstInk.GetDensity(Overprint.DensityColor);
-                    secondDensity = SecondInk.GetDensity(Overprint.DensityColor);
-                    overprintDensity = Overprint.Density;
+                    firstDensity = FirstInk.GetDensity(SecondInk.DensityColor);
+                    secondDensity = SecondInk.GetDensity(SecondInk.DensityColor);
+                    overprintDensity = Overprint.GetDensity(SecondInk.DensityColor);
                 }
                 else
                 {
