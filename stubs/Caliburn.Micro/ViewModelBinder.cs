@@ -1,7 +1,7 @@
 // Stand-in for Caliburn.Micro's ViewModelBinder and its name conventions (the library is not served): makes the
 // view model the view's DataContext and binds each named element of the view to the member of that name. A
-// named button calls the parameterless method of its name (enabled by a Can… property when there is one); any
-// other named element binds its default property to the property of its name ("A_B" reads A.B). Selectors
+// named button calls the parameterless method of its name (enabled by a Can… property when there is one); a
+// named control binds its default property to the property of its name ("A_B" reads A.B). Selectors
 // also bind SelectedItem to Selected…/Active…/Current… plus the singular name, and a ContentControl shows the
 // bound view model's own view. Explicit bindings are left alone.
 using System;
@@ -153,7 +153,8 @@ namespace Caliburn.Micro
                         ? View.ModelProperty
                         : ContentControl.ContentProperty;
                 default:
-                    return FrameworkElement.DataContextProperty;
+                    // Caliburn binds any other element's Visibility; no view names one, so nothing is bound.
+                    return null;
             }
         }
 
