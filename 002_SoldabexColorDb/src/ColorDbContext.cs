@@ -178,14 +178,13 @@ namespace Soldabex.ColorDb
         public Document NewDocument()
         {
             var regex = new Regex(@"new (\d+)");
-            // The names are compared as text, so "new 9" sorts after "new 10". With "new 9" and
-            // "new 10" present, the result is "new 10", which is already taken.
-            var lastName = (from d in Documents where d.DocumentName.StartsWith("new ") orderby d.DocumentName descending select d.DocumentName).FirstOrDefault();
+            // The names are ordered by their number; a name with no number after "new ", for example
+            // "new doc", is passed over.
+            var lastName = (from d in Documents where d.DocumentName.StartsWith("new ") select d.DocumentName).AsEnumerable()
+                .Where(n => regex.IsMatch(n)).OrderByDescending(n => int.Parse(regex.Match(n).Groups[1].Value)).FirstOrDefault();
             if (lastName == null)
                 return new Document { DocumentName = "new 1" };
 
-            // This throws when the latest matching name has no number after "new ", for example
-            // "new doc".
             var lastIndex = int.Parse(regex.Match(lastName).Groups[1].Value);
 
             return new Document {DocumentName = "new " + (lastIndex + 1)};

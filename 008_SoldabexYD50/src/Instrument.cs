@@ -135,10 +135,19 @@ namespace Soldabex.YD50
         {
             base.Open(device);
             // The device is queried and its type checked before anything is stored, so a wrong
-            // instrument type throws with InstrumentInformation unchanged.
-            var devInfo = GetDeviceInfo();
-            if (InstrumentTypeDetector.Detect(devInfo) != InstrumentType.YD)
-                throw new Exception();          //当前连接的仪器不是PTS45系列
+            // instrument type throws with InstrumentInformation unchanged and the connection closed.
+            DeviceInfo devInfo;
+            try
+            {
+                devInfo = GetDeviceInfo();
+                if (InstrumentTypeDetector.Detect(devInfo) != InstrumentType.YD)
+                    throw new Exception();          //当前连接的仪器不是PTS45系列
+            }
+            catch
+            {
+                base.Close();
+                throw;
+            }
             // InstrumentInformation must be set before any measurement or record is parsed,
             // because DequeueMeasurementResult and GetRecords read it.
             InstrumentInformation = new InstrumentInformation

@@ -121,6 +121,11 @@ namespace Soldabex.Tests.ColorDb
                 Assert.Equal("new 1", document.DocumentName);
                 Assert.Equal("Red 1", document.StandardSamples.Single().TrialSamples.Single().ColorName);
                 Assert.Equal("new 2", db.NewDocument().DocumentName);
+                // Numbered by value, past a name with no number.
+                foreach (var name in new[] { "new 9", "new 10", "new doc" })
+                    db.Documents.Add(new Document { DocumentName = name });
+                db.SaveChanges();
+                Assert.Equal("new 11", db.NewDocument().DocumentName);
             }
         }
 

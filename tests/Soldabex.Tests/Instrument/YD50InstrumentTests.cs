@@ -11,6 +11,8 @@ using Soldabex.InstrumentCore;
 using Soldabex.InstrumentCore.Densitometer;
 using Soldabex.YD50;
 using CyveRex.CommunicationBase;
+using Soldabex.Communication;
+using Soldabex.Communication.Spreadtrum;
 using Xunit;
 using YD50Simulator;
 
@@ -56,6 +58,34 @@ namespace Soldabex.Tests.Instrument
 
             _instrument.Close();
             Assert.False(_instrument.IsOpen);
+        }
+
+        [Fact]
+        public void OpenThatFailsLeavesTheConnectionClosed()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new TcpClient();
+            client.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+            using (var peer = listener.AcceptTcpClient().GetStream())
+            using (var other = InstrumentProvider.GetInstance().CreateInstrumentInstance())
+            {
+                listener.Stop();
+                new Thread(() =>
+                {
+                    // The device refuses the device information request.
+                    var parser = new Parser();
+                    var buffer = new byte[256];
+                    DataPacket request;
+                    while ((request = parser.Parse()) == null)
+                        parser.Append(buffer, 0, peer.Read(buffer, 0, buffer.Length));
+                    var frame = parser.Pack(new DataPacket { Command = request.Command, Sequence = request.Sequence, Ack = 1 });
+                    peer.Write(frame, 0, frame.Length);
+                }) { IsBackground = true }.Start();
+
+                Assert.Throws<CommunicationException>(() => other.Open(new StreamCommunicationDevice("other", client.GetStream())));
+                Assert.False(other.IsOpen);
+            }
         }
 
         [Fact]
