@@ -65,6 +65,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 // With no target the channel falls back to Auto, and the next reading then fixes
                 // it.
                 DensityColor = value?.DensityColor ?? DensityColor.Auto;
+                NotifyOfPropertyChange(nameof(CanShowDeltaChart));
             }
         }
 
@@ -300,11 +301,11 @@ namespace Soldabex.ColorManager.ViewModels.Functions
         }
 
 
-        public bool CanShowDeltaChart => TargetModel != null;
+        public bool CanShowDeltaChart => TargetDensity != null;
 
         public bool IsDeltaChart
         {
-            // The stored flag is kept, but it counts as on only while a target exists.
+            // The stored flag is kept, but it counts as on only while a target density exists.
             get { return CanShowDeltaChart && _isDeltaChart; }
             set
             {
