@@ -139,6 +139,10 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 return;
             }
             var result = new DensityModel(ColorSetting, sample, WhiteBase);
+            // Until the solid is measured, a reading is taken at the top step, wherever the target
+            // was dragged.
+            if (SolidColor == null)
+                ChartModel.CurrentToneValueTarget = Setting.ToneValueCount;
             var toneValue = (int)ChartModel.CurrentToneValueTarget;
             // Measuring at the top step (ToneValueCount) starts a new series, and that reading
             // becomes the solid that every tint is compared to.
@@ -165,9 +169,10 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 }
                 insertIndex++;
             }
+            // A step measured again replaces its earlier point, as it replaces its tint.
+            if (insertIndex > 0 && ((ScatterPoint)ChartModel.MeasurementSeries.Values[insertIndex - 1]).X == toneValue)
+                ChartModel.MeasurementSeries.Values.RemoveAt(--insertIndex);
             ChartModel.MeasurementSeries.Values.Insert(insertIndex, new ScatterPoint(toneValue, valueOfChart));
-            // The tint for a step is overwritten, but the earlier chart point for that step is not
-            // removed.
             TintColors[toneValue] = sample;
             // Moves on to the next step, wrapping from the top step back to 1.
             NavigateNext();
