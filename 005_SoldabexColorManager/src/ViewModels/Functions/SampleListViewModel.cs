@@ -458,9 +458,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
         }
 
         /// <summary>
-        /// Looks the sample up by the grid's SelectedIndex, which matches SampleList only while the
-        /// grid shows the rows in table order. The user must confirm before the standard is
-        /// replaced.
+        /// Looks the sample up by the selected row's place in the table, which pairs with SampleList
+        /// however the grid is sorted. The user must confirm before the standard is replaced.
         /// </summary>
         private void ExeSetCurSamToStd(object obj)
         {
@@ -468,7 +467,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             IEnumerable<DataRowView> selectedItems = dataGrid?.SelectedItems.OfType<DataRowView>().ToArray();
             if (selectedItems == null || !selectedItems.Any())
                 return;
-            var sample = SampleList.ElementAt(dataGrid.SelectedIndex);
+            var sample = SampleList.ElementAt(DataTable.Rows.IndexOf(selectedItems.First().Row));
             if (!((ShellViewModel)Shell).DialogSetToBeStandardEnsure(sample.Name)) return;
             WorkContext.Target = new Standard(sample, false);
             EventAggregator.PublishOnUIThread(new TargetChangedMessage(WorkContext.Target));
