@@ -173,8 +173,9 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             {
                 this.PaperWhite = message.PaperWhite;
             }
-            // Readings taken against the old paper white are discarded; clearing the solid already
-            // clears tint and tone value.
+            // Readings taken against the old paper white are discarded, and the next reading is the
+            // solid again; clearing the solid already clears tint and tone value.
+            CurrentStep = MEASURE_SOLID;
             SolidColor = null;
             TintColor = null;
             ToneValue = null;

@@ -306,6 +306,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
         public void Handle(PaperWhiteBaseChangedMessage message)
         {
             PaperWhite = message.PaperWhite;
+            // The inks are measured again from the first one.
+            CurrentStep = DENSITY_OF_FIRST_INK;
             FirstInk = null;
             SecondInk = null;
             Trapping = null;
