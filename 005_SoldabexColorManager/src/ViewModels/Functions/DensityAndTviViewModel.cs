@@ -189,10 +189,10 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             }
 
             ToneValueIncreaseModel current;
-            // A tint step chosen by hand takes priority. The tint is read in the item's own
-            // channel, and its nominal value is the selected film percentage rather than a matched
-            // one.
-            if (CurrentTviItem != null && CurrentTintPerIndex >= 0)
+            // A tint step chosen by hand takes priority once the item has a solid. The tint is read
+            // in the item's own channel, and its nominal value is the selected film percentage
+            // rather than a matched one.
+            if (CurrentTviItem != null && CurrentTviItem.SolidDensity != null && CurrentTintPerIndex >= 0)
             {
                 var toneMurray = Formula.CalculateToneValueByMurrayDavies(CurrentTviItem.SolidDensity.Density, item.GetDensity(CurrentTviItem.DensityColor));
                 var toneIncrease = Formula.CalculateToneValueIncrease(FilmToneValues[CurrentTintPerIndex], toneMurray);
