@@ -264,6 +264,12 @@ namespace Soldabex.ColorManager.ViewModels
 
         private void ConnectionCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A search that threw has no result: its error is reported instead.
+            if (e.Error != null)
+            {
+                ToastInfo.ShowToastInfo(S._("ConnectToInstrumentFailed$0$", e.Error.Message));
+                return;
+            }
             var result = e.Result;
         }
 
