@@ -65,9 +65,10 @@ namespace Soldabex.ColorManager.ViewModels.Options
             {
                 try
                 {
-                    // LoadFile loads each file into the process even when it turns out not to hold
-                    // a provider, and a reload after import loads the files again.
-                    var assembly = Assembly.LoadFile(file);
+                    // Each file is loaded into the process from its bytes, even when it turns out not
+                    // to hold a provider, so the file is not held open and an import can overwrite
+                    // it; a reload after import loads the files again.
+                    var assembly = Assembly.Load(File.ReadAllBytes(file));
                     // An assembly lacking the title or description attribute throws here and is
                     // skipped by the catch below, so both attributes are required for a plug-in to
                     // be listed.
