@@ -6,6 +6,7 @@ using Soldabex.ColorDb;
 using Soldabex.ColorManager.Core;
 using Soldabex.ColorManager.Settings;
 using Soldabex.ColorManager.ViewModels.Options;
+using Soldabex.ColorManager.ViewModels.Widgets;
 using Soldabex.DataCore;
 using Soldabex.DataCore.Data;
 using Soldabex.Density;
@@ -142,6 +143,32 @@ namespace Soldabex.Tests.Options
             page.AddSelectedItems();
             Assert.Equal(item.Name, shell.SystemConfig.GetFunctionSetting<SampleListSetting>().DisplayedItems.Last());
             Assert.False(item.IsEnable);
+        }
+
+        // The data item page's column editors (its editor lookup needs WPF): the metamerism index's reference
+        // illuminant, stored beside its test illuminant, is the one shown and written back; an edited shade
+        // tolerance marks its editor modified, which is what Accept stores.
+        [Fact]
+        public void ColumnSettingEditorsShowAndMarkTheirEdits()
+        {
+            var mi = new IlluminantObserverSelectorViewModel
+            {
+                PropertySetting = new Dictionary<string, object>
+                {
+                    ["Illuminant"] = StandardIlluminant.D50, ["Observer"] = StandardObserver.CIE1931,
+                    ["RefIlluminant"] = StandardIlluminant.D65, ["RefObserver"] = StandardObserver.CIE1964
+                }
+            };
+            Assert.Equal(StandardIlluminant.D65, mi.SelectedIlluminantObserverPair.Illuminant);
+            mi.SelectedIlluminantObserverPair = new IlluminantObserverPair(StandardIlluminant.A, StandardObserver.CIE1964);
+            Assert.Equal(new object[] { StandardIlluminant.D50, StandardIlluminant.A },
+                new[] { mi.PropertySetting["Illuminant"], mi.PropertySetting["RefIlluminant"] });
+
+            var shade = new ShadeNumberToleranceSettingViewModel { PropertySetting = SampleProperties.GetPropertyDefaultSetting("ColorIndex_555Shade") };
+            Assert.False(shade.IsModified);
+            shade.ToleranceL = 2;
+            Assert.True(shade.IsModified);
+            Assert.Equal(2d, shade.PropertySetting["ShadeTolerance_L"]);
         }
     }
 }

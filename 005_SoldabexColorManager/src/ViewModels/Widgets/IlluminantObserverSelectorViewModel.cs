@@ -104,16 +104,16 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
             {
                 _propertySetting = value;
                 if (_propertySetting == null) return;
-                // Plain keys take priority over the Ref keys. If neither complete pair is present,
-                // the previous selection stays.
-                if (_propertySetting.ContainsKey("Illuminant") && _propertySetting.ContainsKey("Observer"))
-                    SelectedIlluminantObserverPair =
-                        new IlluminantObserverPair((StandardIlluminant)_propertySetting["Illuminant"],
-                            (StandardObserver)_propertySetting["Observer"]);
-                else if (_propertySetting.ContainsKey("RefIlluminant") && _propertySetting.ContainsKey("RefObserver"))
+                // The Ref keys take priority over the plain keys, as in the getter. If neither
+                // complete pair is present, the previous selection stays.
+                if (_propertySetting.ContainsKey("RefIlluminant") && _propertySetting.ContainsKey("RefObserver"))
                     SelectedIlluminantObserverPair =
                         new IlluminantObserverPair((StandardIlluminant)_propertySetting["RefIlluminant"],
                             (StandardObserver)_propertySetting["RefObserver"]);
+                else if (_propertySetting.ContainsKey("Illuminant") && _propertySetting.ContainsKey("Observer"))
+                    SelectedIlluminantObserverPair =
+                        new IlluminantObserverPair((StandardIlluminant)_propertySetting["Illuminant"],
+                            (StandardObserver)_propertySetting["Observer"]);
                 // Reset after the selection, because assigning the selection sets the modified
                 // flag.
                 IsModified = false;
