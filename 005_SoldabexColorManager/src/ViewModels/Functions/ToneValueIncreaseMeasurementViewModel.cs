@@ -248,7 +248,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             this.Icon = icon;
             this._percentage = percentage;
             // The 100 % item is labelled by density colour, the tints by the tone value label.
-            Label = percentage == 100 ? Setting.DensityColor.ToLabelString() : "TVI";
+            Label = percentage == 100 ? Setting.DensityColor.ToLabelString() : LS._("TVI");
         }
         public DensityModel GetDensity() => _density;
         public void SetDensity(DensityModel density, DensityModel solid = null)
@@ -270,7 +270,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             }
             if(_percentage == 100)
             {
-                this.Label = density?.DensityLabel ?? default(DensityColor).ToString();
+                this.Label = density?.DensityLabel ?? Setting.DensityColor.ToLabelString();
             }
             // A null name raises change notification for all properties, covering those reached
             // only through a converter.
@@ -288,8 +288,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             }
             if (_percentage == 100)
             {
-                // With no density the label falls back to the configured colour, not the default
-                // enum value used in SetDensity.
+                // With no density the label falls back to the configured colour, as in SetDensity.
                 this.Label = _density?.DensityLabel ?? Setting.DensityColor.ToLabelString();
             }
         }

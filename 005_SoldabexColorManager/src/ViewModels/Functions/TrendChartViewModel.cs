@@ -64,8 +64,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
             Points.CollectionChanged += (sender, args) =>
             {
                 AdjustAxes();
-                // The average is only recomputed while the line is shown, so after it is made
-                // visible again it can be out of date until the next change to Points.
+                // The average is only recomputed while the line is shown; showing it again
+                // recomputes it.
                 if (AverageLineVisible == Visibility.Visible)
                 {
                     UpdateAverage();
@@ -162,8 +162,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 // The label is pinned to the average height at the left edge of the visible
                 // window, so it follows the window as it scrolls.
                 AverageLabel.Y = value;
-                // X takes MinimumIndex as it stands when Average changes, so it does not follow a
-                // later window shift unless the average also changes.
+                // X takes MinimumIndex as it stands when Average changes; MinimumIndex moves it too.
                 AverageLabel.X = MinimumIndex;
             }
         }
@@ -181,6 +180,8 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 }
                 _averageLineVisible = value;
                 NotifyOfPropertyChange(nameof(AverageLineVisible));
+                if (value == Visibility.Visible)
+                    UpdateAverage();
             }
         }
 
@@ -197,6 +198,7 @@ namespace Soldabex.ColorManager.ViewModels.Functions
                 }
                 _minimumIndex = value;
                 NotifyOfPropertyChange(nameof(MinimumIndex));
+                AverageLabel.X = value;
             }
         }
 

@@ -122,14 +122,16 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 if (Equals(_sample.GetColorData(), value)) return;
                 _sample.SetColorData(value);
                 if (value == null)
+                {
+                    NotifyOfPropertyChange(nameof(IsIlluminantObserverSelectable));
                     return;
+                }
                 // Readings without spectral data force the pair to the one they were measured
                 // with, overriding any earlier user choice.
                 if (value.SpectralData == null)
                     IlluminantObserver = new IlluminantObserverPair(value.Illuminant, value.Observer);
 
-                // Raised only for non-null data, so clearing the data leaves the selectable flag
-                // and the values stale.
+                // Clearing the data raises the selectable flag above; the values stay as they were.
                 NotifyOfPropertyChange(nameof(IsIlluminantObserverSelectable));
                 UpdateValues();
             }

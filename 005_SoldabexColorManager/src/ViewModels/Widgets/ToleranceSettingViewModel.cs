@@ -410,6 +410,7 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 if (Equals(value, _measurementConditions)) return;
                 _measurementConditions = value;
                 NotifyOfPropertyChange("MeasurementConditions");
+                NotifyOfPropertyChange("IsMeasurementConditionSettable");
             }
         }
 
