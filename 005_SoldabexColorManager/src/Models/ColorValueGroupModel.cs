@@ -43,7 +43,7 @@ namespace Soldabex.ColorManager.Models
             foreach (var colorValue in colorValues.Where(x=>x.ColorValueType == colorValueType))
             {
                 MeasurementCondition mc;
-                if (colorValue.MeasurementSpecification == null || Enum.TryParse(colorValue.MeasurementSpecification.MeasurementCondition, out mc))
+                if (colorValue.MeasurementSpecification == null || !Enum.TryParse(colorValue.MeasurementSpecification.MeasurementCondition, out mc))
                 {
                     try
                     {
@@ -53,11 +53,11 @@ namespace Soldabex.ColorManager.Models
                     {
                         continue;
                     }
-
-                    // When referenceColorValues is false, a copy is stored so edits here do not
-                    // reach the caller's objects.
-                    _colorValues[mc] = referenceColorValues? colorValue:ColorValue.Copy(colorValue);
                 }
+
+                // When referenceColorValues is false, a copy is stored so edits here do not
+                // reach the caller's objects.
+                _colorValues[mc] = referenceColorValues? colorValue:ColorValue.Copy(colorValue);
             }
         }
 

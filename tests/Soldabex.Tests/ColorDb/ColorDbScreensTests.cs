@@ -97,6 +97,40 @@ namespace Soldabex.Tests.ColorDb
             Assert.Equal((MeasurementSpecification.M2, 60.0), (group.M2.MeasurementSpecificationId, group.M2.GetLab().L));
         }
 
+        [Fact]
+        public void StoredValuesAreTakenByTheConditionTheirSpecificationNames()
+        {
+            // Measured by a device: the specification names M1 but is not the predefined M1.
+            var spec = new MeasurementSpecification { DeviceModel = "YD50", MeasurementCondition = "M1" };
+            var value = new ColorValue { MeasurementSpecification = spec, MeasurementSpecificationId = spec.MeasurementSpecificationId }.SetLab(50, 1, 2);
+            Assert.Same(value, new ColorValueGroupModel("CIELAB", new[] { value }).M1);
+        }
+
+        // Editing a stored colour: a cancel leaves it as it was; an accept keeps the value under a condition the
+        // groups do not show.
+        [Fact]
+        public void ColorInputChangesTheSampleOnlyWhenAcceptedAndKeepsValuesItDoesNotShow()
+        {
+            var lab = new ColorValue { ColorValueId = 1, MeasurementSpecification = MeasurementSpecification.GetMeasurementSpecification(MeasurementSpecification.M1) }.SetLab(50, 1, 2);
+            var other = new ColorValue { ColorValueId = 2, MeasurementSpecification = MeasurementSpecification.Default }.SetLab(60, 1, 2);
+            var tolerance = new ToleranceCIEDE1976 { DeltaE = 2 };
+            var sample = new LibrarySample { ColorName = "Blue", ColorValues = { lab, other }, Tolerances = { tolerance } };
+            var input = new ColorInputViewModel(null);
+            input.SetColorSample(sample);
+            input.ColorName = "Red";
+            input.DeleteColorValues(input.ColorValueGroups[0]);
+            input.DeleteTolerance(tolerance);
+            input.TryClose(false);
+            Assert.Equal(("Blue", 2, 1), (sample.ColorName, sample.ColorValues.Count, sample.Tolerances.Count));
+
+            input = new ColorInputViewModel(null);
+            input.SetColorSample(sample);
+            input.ColorName = "Red";
+            input.DeleteTolerance(tolerance);
+            input.TryClose(true);
+            Assert.Equal(("Red", 2, 0), (sample.ColorName, sample.ColorValues.Count, sample.Tolerances.Count));
+        }
+
         private static LibrarySample Sample(string name, string condition, ColorValue value)
         {
             value.MeasurementSpecification = new MeasurementSpecification { MeasurementCondition = condition };

@@ -115,9 +115,9 @@ namespace Soldabex.ColorManager.ViewModels.Db
         #endregion Member Variables
 
         /// <summary>
-        /// Copies the edited name and values back into the sample being edited. Values whose id no
-        /// longer appears are detached from it; values with id 0 are new and added. Tolerances are
-        /// kept in step by the tolerance handlers instead.
+        /// Copies the edited name, values and tolerances back into the sample being edited. Values
+        /// whose id no longer appears are detached from it; values with id 0 are new and added.
+        /// Values under a condition other than M0 to M3 are not shown in the groups and stay.
         /// </summary>
         private void UpdateColorSample()
         {
@@ -130,8 +130,9 @@ namespace Soldabex.ColorManager.ViewModels.Db
 
             // Remove obsolete color values
             var ids = colorValues.Select(x => x.ColorValueId).ToArray();
+            var ms = new HashSet<string>(new[] {"M0", "M1", "M2", "M3"});
             // ToArray takes a snapshot so the collection can be changed inside the loop.
-            foreach (ColorValue colorValue in _colorSample.ColorValues.Where(x => !ids.Contains(x.ColorValueId)).ToArray())
+            foreach (ColorValue colorValue in _colorSample.ColorValues.Where(x => !ids.Contains(x.ColorValueId) && ms.Contains(x.MeasurementSpecification.MeasurementCondition)).ToArray())
             {
                 _colorSample.ColorValues.Remove(colorValue);
                 colorValue.ColorSample = null;
@@ -144,11 +145,21 @@ namespace Soldabex.ColorManager.ViewModels.Db
                 if (colorValue.ColorValueId == 0)
                     _colorSample.ColorValues.Add(colorValue);
             }
+
+            // Tolerances dropped in the dialog are detached (so they are deleted on save); those
+            // added, or given back by the tolerance input for a modified one, join the sample.
+            foreach (Tolerance tolerance in _colorSample.Tolerances.Where(x => !Tolerances.Contains(x)).ToArray())
+            {
+                _colorSample.Tolerances.Remove(tolerance);
+                tolerance.ColorSample = null;
+            }
+            foreach (Tolerance tolerance in Tolerances.Where(x => !_colorSample.Tolerances.Contains(x)).ToArray())
+                _colorSample.Tolerances.Add(tolerance);
         }
 
         #region ShowDialogAsync Methods
         /// <summary>
-        /// When an edited sample of type T exists it is returned as is, already updated on close;
+        /// When an edited sample of type T exists it is returned as is, already updated on an accepting close;
         /// otherwise a new T is built from the dialog contents.
         /// </summary>
         public T GetColorSample<T>() where T : ColorSample, new()
@@ -227,8 +238,8 @@ namespace Soldabex.ColorManager.ViewModels.Db
                     return;
             }
 
-            // Fill the color sample.
-            if (_colorSample != null)
+            // Fill the color sample; a cancel leaves it as it was.
+            if (_colorSample != null && dialogResult == true)
                 UpdateColorSample();
 
             base.TryClose(dialogResult);
@@ -357,8 +368,6 @@ namespace Soldabex.ColorManager.ViewModels.Db
             {
                 var tolerance = vm.Tolerance;
                 Tolerances.Add(tolerance);
-                // Added to the edited sample as well so the tolerance is saved with it.
-                _colorSample?.Tolerances.Add(tolerance);
             }
         }
 
@@ -371,27 +380,13 @@ namespace Soldabex.ColorManager.ViewModels.Db
             {
                 // Replaces the entry at the same position so list order is kept.
                 int index = Tolerances.IndexOf(tolerance);
-                var newTolerance = vm.Tolerance;
-                Tolerances[index] = newTolerance;
-                // The old tolerance is detached from the edited sample (so it is deleted on save)
-                // and the replacement returned by the dialog takes its place.
-                if (_colorSample != null && _colorSample.Tolerances.Contains(tolerance))
-                {
-                    _colorSample.Tolerances.Remove(tolerance);
-                    tolerance.ColorSample = null;
-                }
-                _colorSample?.Tolerances.Add(newTolerance);
+                Tolerances[index] = vm.Tolerance;
             }
         }
 
         public void DeleteTolerance(Tolerance tolerance)
         {
             Tolerances.Remove(tolerance);
-            if (_colorSample != null && _colorSample.Tolerances.Contains(tolerance))
-            {
-                _colorSample.Tolerances.Remove(tolerance);
-                tolerance.ColorSample = null;
-            }
         }
         #endregion Tolerances
 
