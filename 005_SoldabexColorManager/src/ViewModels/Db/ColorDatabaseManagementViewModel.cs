@@ -243,14 +243,15 @@ namespace Soldabex.ColorManager.ViewModels.Db {
 
                 // save changes
                 await _db.SaveChangesAsync();
+
+                // 刷新表格项目
+                LibrarySamples[index] = _db.LibrarySamples.Single(x => x.Id == color.Id);
             }
             catch (Exception ex) {
                 ColorDbHelper.RollbackChanges(ex);
                 await DialogHelper.ShowErrorAsync(S._("s_ModifyColor"), ex.Message, ex);
             }
 
-            // 刷新表格项目
-            LibrarySamples[index] = _db.LibrarySamples.Single(x => x.Id == color.Id);
             LibrarySamples.Refresh();
         }
 
