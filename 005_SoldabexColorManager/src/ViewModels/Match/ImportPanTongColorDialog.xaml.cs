@@ -287,9 +287,8 @@ namespace Soldabex.ColorManager.ViewModels.Match
 			{
 				// FileShare.ReadWrite lets a workbook that is open elsewhere for writing still be
 				// read. The stream is closed once the workbook is loaded.
-				var fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-				_workbook = new XLWorkbook(fileStream);
-				fileStream.Close();
+				using (var fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+					_workbook = new XLWorkbook(fileStream);
 			}
 			catch (Exception e)
 			{
@@ -466,9 +465,9 @@ namespace Soldabex.ColorManager.ViewModels.Match
 		{
 			try
 			{
-				var fileStream = File.Open(config.FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-				XLWorkbook workbook = new XLWorkbook(fileStream);
-				fileStream.Close();
+				XLWorkbook workbook;
+				using (var fileStream = File.Open(config.FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+					workbook = new XLWorkbook(fileStream);
 				// This path always reads the first worksheet and overwrites config.SheetName.
 				config.SheetName = workbook.Worksheets.First().Name;
 				return ReadPanTongColorFromSheet(workbook.Worksheet(config.SheetName), config);
@@ -703,7 +702,7 @@ namespace Soldabex.ColorManager.ViewModels.Match
 				LabStartColumn = LabStartColumn,
 				YxyStartColumn = YxyStartColumn,
 				SpectraStartColumn = WaveStartColumn,
-				WavelengthRange = GetWavelengthRange(),
+				WavelengthRange = this.WavelengthRange == null ? null : GetWavelengthRange(),
 				ScModeSetting = GetScModeSetting(),
 				TestDateTimeColumn = TestDateTimeColumn,
 				IllumObserRemarks = IllumObserRemarkColumn
