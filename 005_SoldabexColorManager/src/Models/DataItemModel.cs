@@ -45,8 +45,9 @@ namespace Soldabex.ColorManager.Models
         {
             get
             {
-                // Without a Formatter, or when it returns null, this uses Value.ToString().
-                return Formatter?.Invoke(Value) ?? Value.ToString();}
+                // Without a Formatter, or when it returns null, this uses Value.ToString(); a null
+                // Value gives null.
+                return Formatter?.Invoke(Value) ?? Value?.ToString();}
         }
 
   

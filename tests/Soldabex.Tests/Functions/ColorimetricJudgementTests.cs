@@ -68,5 +68,12 @@ namespace Soldabex.Tests.Functions
             Assert.Same(color, target.GetColorTolerance(setting));
             Assert.Same(density, target.GetDensityTolerance(setting, null));
         }
+
+        // A row whose text value is not filled yet, with no formatter, shows nothing.
+        [Fact]
+        public void RowWithoutValueShowsNothing()
+        {
+            Assert.Null(new DataItemModel<string> { Name = "Common_Name" }.FormattedValue);
+        }
     }
 }
