@@ -14,6 +14,6 @@ namespace Soldabex.ColorManager.Settings
         [DataMember]
         public bool IsPaperWhiteBase { get; set; }
 
-        public string DisplayName { get; } = S._("ContrastViewModel");
+        public string DisplayName => S._("ContrastViewModel");
     }
 }

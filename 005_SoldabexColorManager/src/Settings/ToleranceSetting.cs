@@ -111,7 +111,7 @@ namespace Soldabex.ColorManager.Settings
             {
                 return new ToleranceItem(-0.02, 0.02);
             }
-            else if (categoryType == (SamplePropertyCategoryType.CoordinateValue | (SamplePropertyCategoryType.CieXyz | SamplePropertyCategoryType.CieYxy | SamplePropertyCategoryType.Hsv)))
+            else if (categoryType == (SamplePropertyCategoryType.CoordinateValue | SamplePropertyCategoryType.CieXyz) || categoryType == (SamplePropertyCategoryType.CoordinateValue | SamplePropertyCategoryType.CieYxy) || categoryType == (SamplePropertyCategoryType.CoordinateValue | SamplePropertyCategoryType.Hsv))
             {
                 return new ToleranceItem(-0.01, 0.01);
             }

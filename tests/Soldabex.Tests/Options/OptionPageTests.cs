@@ -88,6 +88,15 @@ namespace Soldabex.Tests.Options
             Assert.Throws<ArgumentOutOfRangeException>(() => page.Balance = 1);
         }
 
+        // The default tolerance page offers the software defaults, ±0.01 for the XYZ and Yxy differences.
+        [Fact]
+        public void DefaultTolerancesCoverTheXyzAndYxyDifferences()
+        {
+            var setting = new ToleranceSetting();
+            Assert.All(new[] { "ColorDiff_CIEXYZ_X", "ColorDiff_CIEXYZ_Z", "ColorDiff_CIEYxy_x" },
+                x => Assert.Equal((-0.01, 0.01), (setting.GetDefaultToleranceOfProperty(x)?.Lower, setting.GetDefaultToleranceOfProperty(x)?.Upper)));
+        }
+
         // Yule-Nielsen shows the stored per-colour factors; one value for all colours is stored when the page is left.
         // Other formulas have no factors.
         [Fact]
