@@ -29,7 +29,7 @@ namespace Soldabex.ColorManager.Converters
                         var d = (double)value;
                         // Doubles match when within 1e-6 of the parsed parameter, so "0.1" still
                         // matches a computed 0.1000000001.
-                        return Math.Abs(d - double.Parse(param)) < 1e-6;
+                        return Math.Abs(d - double.Parse(param, CultureInfo.InvariantCulture)) < 1e-6;
                     }
                     if (value is Enum)
                         return Equals(value, Enum.Parse(value.GetType(), param));
@@ -57,7 +57,7 @@ namespace Soldabex.ColorManager.Converters
                         if (targetType == typeof(int))
                             return int.Parse(param);
                         if (targetType == typeof(double))
-                            return double.Parse(param);
+                            return double.Parse(param, CultureInfo.InvariantCulture);
                         if (targetType.IsSubclassOf(typeof(Enum)))
                             return Enum.Parse(targetType, param);
                     }

@@ -49,9 +49,9 @@ namespace Soldabex.ColorManager.Converters
                 }
                 else if(Uri.IsWellFormedUriString(str,UriKind.RelativeOrAbsolute))
                 {
-                    // Any other text is loaded as an image only if it forms a well-formed URI; a
-                    // relative string would throw in the Uri constructor.
-                    var bitmap = new BitmapImage(new Uri(str));
+                    // Any other text is loaded as an image only if it forms a well-formed URI,
+                    // absolute or relative.
+                    var bitmap = new BitmapImage(new Uri(str, UriKind.RelativeOrAbsolute));
                     var image = new Image();
                     image.Source = bitmap;
                     return image;

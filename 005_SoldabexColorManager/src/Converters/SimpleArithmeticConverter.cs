@@ -82,9 +82,8 @@ namespace Soldabex.ColorManager.Converters
             if (!DoubleOperations.ContainsKey(op))
                 throw new NotImplementedException();
 
-            // Floating arithmetic is used when any value is a double or the target is double; a
-            // float value alone still goes through Int64 and loses its fraction.
-            if (values.Any(a => a is double) || targetType == typeof(double))
+            // Floating arithmetic is used when any value is a double or float, or the target is one.
+            if (values.Any(a => a is double || a is float) || targetType == typeof(double) || targetType == typeof(float))
             {
                 var doubles = values.Select(a => System.Convert.ToDouble(a)).ToArray();
                 var sum = 0.0;
