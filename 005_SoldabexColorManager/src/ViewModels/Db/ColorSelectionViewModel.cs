@@ -69,11 +69,8 @@ namespace Soldabex.ColorManager.ViewModels.Db {
                 _currentLibrary = value;
                 NotifyOfPropertyChange(() => CurrentLibrary);
 
-                // Clearing the library leaves the previous samples on display until the next
-                // update.
-                if (value != null) {
-                    UpdateColorSamples();
-                }
+                // Clearing the library clears the sample list as well.
+                UpdateColorSamples();
             }
         }
 
