@@ -561,7 +561,7 @@ namespace Soldabex.ColorManager.ViewModels.Match
 			List<string> names = new List<string>();
 			List<CIELAB> labs = new List<CIELAB>();
 
-			// The loop end is exclusive: StartRow 2 and EndRow 5 read rows 2, 3 and 4. An EndRow
+			// The end row is included: StartRow 2 and EndRow 5 read rows 2, 3, 4 and 5. An EndRow
 			// below StartRow, such as the -1 from unparsable text, reads up to sheet.RowCount().
 			int endRow = config.EndRow < config.StartRow ? sheet.RowCount() : config.EndRow;
 			string nameColumn = config.SampleNameColumn;
@@ -572,7 +572,7 @@ namespace Soldabex.ColorManager.ViewModels.Match
 			// names.
 			if (nameColumn != null && !cols.Contains(config.SampleNameColumn))
 				nameColumn = null;
-			for (int i = config.StartRow; i < endRow; i++)
+			for (int i = config.StartRow; i <= endRow; i++)
 			{
 				var row = sheet.Row(i);
 				// Reading stops at the first empty row, so rows after a gap are never imported.
