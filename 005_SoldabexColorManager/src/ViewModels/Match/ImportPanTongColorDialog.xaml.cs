@@ -287,9 +287,8 @@ namespace Soldabex.ColorManager.ViewModels.Match
 			{
 				// FileShare.ReadWrite lets a workbook that is open elsewhere for writing still be
 				// read. The stream is closed once the workbook is loaded.
-				var fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-				_workbook = new XLWorkbook(fileStream);
-				fileStream.Close();
+				using (var fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+					_workbook = new XLWorkbook(fileStream);
 			}
 			catch (Exception e)
 			{
@@ -466,9 +465,9 @@ namespace Soldabex.ColorManager.ViewModels.Match
 		{
 			try
 			{
-				var fileStream = File.Open(config.FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-				XLWorkbook workbook = new XLWorkbook(fileStream);
-				fileStream.Close();
+				XLWorkbook workbook;
+				using (var fileStream = File.Open(config.FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+					workbook = new XLWorkbook(fileStream);
 				// This path always reads the first worksheet and overwrites config.SheetName.
 				config.SheetName = workbook.Worksheets.First().Name;
 				return ReadPanTongColorFromSheet(workbook.Worksheet(config.SheetName), config);
@@ -562,7 +561,7 @@ namespace Soldabex.ColorManager.ViewModels.Match
 			List<string> names = new List<string>();
 			List<CIELAB> labs = new List<CIELAB>();
 
-			// The loop end is exclusive: StartRow 2 and EndRow 5 read rows 2, 3 and 4. An EndRow
+			// The end row is included: StartRow 2 and EndRow 5 read rows 2, 3, 4 and 5. An EndRow
 			// below StartRow, such as the -1 from unparsable text, reads up to sheet.RowCount().
 			int endRow = config.EndRow < config.StartRow ? sheet.RowCount() : config.EndRow;
 			string nameColumn = config.SampleNameColumn;
@@ -573,7 +572,7 @@ namespace Soldabex.ColorManager.ViewModels.Match
 			// names.
 			if (nameColumn != null && !cols.Contains(config.SampleNameColumn))
 				nameColumn = null;
-			for (int i = config.StartRow; i < endRow; i++)
+			for (int i = config.StartRow; i <= endRow; i++)
 			{
 				var row = sheet.Row(i);
 				// Reading stops at the first empty row, so rows after a gap are never imported.
@@ -703,7 +702,7 @@ namespace Soldabex.ColorManager.ViewModels.Match
 				LabStartColumn = LabStartColumn,
 				YxyStartColumn = YxyStartColumn,
 				SpectraStartColumn = WaveStartColumn,
-				WavelengthRange = GetWavelengthRange(),
+				WavelengthRange = this.WavelengthRange == null ? null : GetWavelengthRange(),
 				ScModeSetting = GetScModeSetting(),
 				TestDateTimeColumn = TestDateTimeColumn,
 				IllumObserRemarks = IllumObserRemarkColumn
