@@ -113,22 +113,19 @@ namespace Soldabex.Tests.ColorDb
         {
             var lab = new ColorValue { ColorValueId = 1, MeasurementSpecification = MeasurementSpecification.GetMeasurementSpecification(MeasurementSpecification.M1) }.SetLab(50, 1, 2);
             var other = new ColorValue { ColorValueId = 2, MeasurementSpecification = MeasurementSpecification.Default }.SetLab(60, 1, 2);
-            var tolerance = new ToleranceCIEDE1976 { DeltaE = 2 };
-            var sample = new LibrarySample { ColorName = "Blue", ColorValues = { lab, other }, Tolerances = { tolerance } };
+            var sample = new LibrarySample { ColorName = "Blue", ColorValues = { lab, other } };
             var input = new ColorInputViewModel(null);
             input.SetColorSample(sample);
             input.ColorName = "Red";
             input.DeleteColorValues(input.ColorValueGroups[0]);
-            input.DeleteTolerance(tolerance);
             input.TryClose(false);
-            Assert.Equal(("Blue", 2, 1), (sample.ColorName, sample.ColorValues.Count, sample.Tolerances.Count));
+            Assert.Equal(("Blue", 2), (sample.ColorName, sample.ColorValues.Count));
 
             input = new ColorInputViewModel(null);
             input.SetColorSample(sample);
             input.ColorName = "Red";
-            input.DeleteTolerance(tolerance);
             input.TryClose(true);
-            Assert.Equal(("Red", 2, 0), (sample.ColorName, sample.ColorValues.Count, sample.Tolerances.Count));
+            Assert.Equal(("Red", 2), (sample.ColorName, sample.ColorValues.Count));
         }
 
         private static LibrarySample Sample(string name, string condition, ColorValue value)

@@ -115,9 +115,10 @@ namespace Soldabex.ColorManager.ViewModels.Db
         #endregion Member Variables
 
         /// <summary>
-        /// Copies the edited name, values and tolerances back into the sample being edited. Values
-        /// whose id no longer appears are detached from it; values with id 0 are new and added.
-        /// Values under a condition other than M0 to M3 are not shown in the groups and stay.
+        /// Copies the edited name and values back into the sample being edited. Values whose id no
+        /// longer appears are detached from it; values with id 0 are new and added. Values under a
+        /// condition other than M0 to M3 are not shown in the groups and stay. Tolerances are kept
+        /// in step by the tolerance handlers instead.
         /// </summary>
         private void UpdateColorSample()
         {
@@ -145,16 +146,6 @@ namespace Soldabex.ColorManager.ViewModels.Db
                 if (colorValue.ColorValueId == 0)
                     _colorSample.ColorValues.Add(colorValue);
             }
-
-            // Tolerances dropped in the dialog are detached (so they are deleted on save); those
-            // added, or given back by the tolerance input for a modified one, join the sample.
-            foreach (Tolerance tolerance in _colorSample.Tolerances.Where(x => !Tolerances.Contains(x)).ToArray())
-            {
-                _colorSample.Tolerances.Remove(tolerance);
-                tolerance.ColorSample = null;
-            }
-            foreach (Tolerance tolerance in Tolerances.Where(x => !_colorSample.Tolerances.Contains(x)).ToArray())
-                _colorSample.Tolerances.Add(tolerance);
         }
 
         #region ShowDialogAsync Methods
@@ -368,6 +359,8 @@ namespace Soldabex.ColorManager.ViewModels.Db
             {
                 var tolerance = vm.Tolerance;
                 Tolerances.Add(tolerance);
+                // Added to the edited sample as well so the tolerance is saved with it.
+                _colorSample?.Tolerances.Add(tolerance);
             }
         }
 
@@ -380,13 +373,27 @@ namespace Soldabex.ColorManager.ViewModels.Db
             {
                 // Replaces the entry at the same position so list order is kept.
                 int index = Tolerances.IndexOf(tolerance);
-                Tolerances[index] = vm.Tolerance;
+                var newTolerance = vm.Tolerance;
+                Tolerances[index] = newTolerance;
+                // The old tolerance is detached from the edited sample (so it is deleted on save)
+                // and the replacement returned by the dialog takes its place.
+                if (_colorSample != null && _colorSample.Tolerances.Contains(tolerance))
+                {
+                    _colorSample.Tolerances.Remove(tolerance);
+                    tolerance.ColorSample = null;
+                }
+                _colorSample?.Tolerances.Add(newTolerance);
             }
         }
 
         public void DeleteTolerance(Tolerance tolerance)
         {
             Tolerances.Remove(tolerance);
+            if (_colorSample != null && _colorSample.Tolerances.Contains(tolerance))
+            {
+                _colorSample.Tolerances.Remove(tolerance);
+                tolerance.ColorSample = null;
+            }
         }
         #endregion Tolerances
 

@@ -25,8 +25,9 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                 "LongPersistencePhosphors", "NTSCsystem", "PAL_SECAMsystem", "SMPTEsystem",
                 "ShortPersistencePhosphors"
             };
-            // The first entry is the sentinel for the default system, so a new panel starts on it.
-            RgbColorSystemName = RgbColorSystemNames[0];
+            // The first entry is the sentinel for the default system, so a new panel starts on it,
+            // unmodified.
+            _rgbColorSystemName = RgbColorSystemNames[0];
 
             // Gamma starts at 1 and is limited to 0.01 to 9.99 with a 0.1 step.
             _gamma = new NumericModel("s_Gamma", 1d, 0.01d, 9.99d, 0.1d, "F2");

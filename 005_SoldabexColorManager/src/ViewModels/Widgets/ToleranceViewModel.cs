@@ -34,12 +34,8 @@ namespace Soldabex.ColorManager.ViewModels.Widgets
                     return;
                 }
                 ToleranceItems = _tolerance.Items.Select(x => new ToleranceItemModel(x.Key, x.Value)).ToList();
-                // A tolerance without factors keeps the Factors list of the previous tolerance,
-                // because nothing here clears it.
-                if (_tolerance.Factors != null)
-                {
-                    Factors = _tolerance.Factors.Select(x => new NumericModel(x.Key, x.Value, "F3")).ToList();
-                }
+                // A tolerance without factors clears the Factors list of the previous tolerance.
+                Factors = _tolerance.Factors?.Select(x => new NumericModel(x.Key, x.Value, "F3")).ToList();
             }
         }
 
