@@ -112,6 +112,9 @@ namespace Soldabex.ColorManager.ViewModels.Db
 
         private ColorSample _colorSample;
 
+        // The measurement conditions whose values the groups show.
+        private static readonly HashSet<string> _shownConditions = new HashSet<string>(new[] {"M0", "M1", "M2", "M3"});
+
         #endregion Member Variables
 
         /// <summary>
@@ -131,9 +134,8 @@ namespace Soldabex.ColorManager.ViewModels.Db
 
             // Remove obsolete color values
             var ids = colorValues.Select(x => x.ColorValueId).ToArray();
-            var ms = new HashSet<string>(new[] {"M0", "M1", "M2", "M3"});
             // ToArray takes a snapshot so the collection can be changed inside the loop.
-            foreach (ColorValue colorValue in _colorSample.ColorValues.Where(x => !ids.Contains(x.ColorValueId) && ms.Contains(x.MeasurementSpecification.MeasurementCondition)).ToArray())
+            foreach (ColorValue colorValue in _colorSample.ColorValues.Where(x => !ids.Contains(x.ColorValueId) && _shownConditions.Contains(x.MeasurementSpecification.MeasurementCondition)).ToArray())
             {
                 _colorSample.ColorValues.Remove(colorValue);
                 colorValue.ColorSample = null;
@@ -189,10 +191,9 @@ namespace Soldabex.ColorManager.ViewModels.Db
 
         private void SetColorValueGroups(IEnumerable<ColorValue> colorValues, bool referenceColorValues = true)
         {
-            var ms = new HashSet<string>(new[] {"M0", "M1", "M2", "M3"});
             // One group per colour value type; an existing group of that type is overwritten
             // rather than a second one added.
-            foreach (var group in colorValues.Where(clr=> ms.Contains(clr.MeasurementSpecification.MeasurementCondition)).GroupBy(x => x.ColorValueType))
+            foreach (var group in colorValues.Where(clr=> _shownConditions.Contains(clr.MeasurementSpecification.MeasurementCondition)).GroupBy(x => x.ColorValueType))
             {
                 var colorValueGroup = ColorValueGroups.FirstOrDefault(x => x.ColorValueType == group.Key);
                 if (colorValueGroup == null)
